@@ -1,0 +1,10 @@
+namespace TelneMex.Models
+{
+    /// <summary>
+    /// Read-only view. IBehindMutable redeclares IsBehind with a setter.
+    /// </summary>
+    public interface IBehind
+    {
+        bool IsBehind { get; }
+    }
+}

@@ -1,0 +1,16 @@
+using System.Xml.Serialization;
+
+
+namespace TelneMex.Models.Video
+{
+    /// <summary>
+    /// XmlEnum sets the serialized text to "video" and "audio", so renaming the members leaves the
+    /// XML unchanged.
+    /// </summary>
+    public enum VideoCodecType
+    {
+        [XmlEnum("video")]      Video,
+
+        [XmlEnum("audio")]      Audio
+    }
+}

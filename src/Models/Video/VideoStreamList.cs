@@ -1,0 +1,15 @@
+using System.Xml.Serialization;
+
+namespace TelneMex.Models.Video
+{
+    [XmlRoot("ffprobe", Namespace = "")]
+    public class VideoStreamList
+    {
+        [XmlArray("streams")]
+        [XmlArrayItem("stream")]
+        public VideoStreamData[] VideoStreamDataList;
+
+        [XmlAttribute("error")]
+        public ErrorData Error;
+    }
+}

@@ -1,0 +1,7 @@
+namespace TelneMex.UI.FullScreenProgressbar
+{
+	public interface ITranslucent
+	{
+		void SetTranslucent (bool value);
+	}
+}

@@ -1,0 +1,6 @@
+namespace TelneMex.UI.Slides
+{
+    public class BulkStatus
+    {
+    }
+}

@@ -1,0 +1,8 @@
+namespace TelneMex.Views
+{
+    public interface IWindowHidden
+    {
+        void ShowWindow ();
+        void HideWindow ();
+    }
+}

@@ -1,0 +1,7 @@
+namespace TelneMex.Views.PixabayVideo
+{
+    public interface IPixabaySearchVideoResultProcessor
+    {
+        void Clear();
+    }
+}
