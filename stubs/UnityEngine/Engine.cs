@@ -30,6 +30,9 @@ namespace UnityEngine
         /// <summary>Seconds a frame advances the clock when Step is called without a value.</summary>
         public static float FrameTime = 1f / 30f;
 
+        /// <summary>Runs every frame after the Update messages (the UniRx and Svelto stand-ins' frame loop).</summary>
+        public static event Action AfterUpdate;
+
         public static bool IsMainThread => Thread.CurrentThread.ManagedThreadId == _mainThreadId;
 
         /// <summary>Makes the calling thread the main thread (the one that runs frames).</summary>
@@ -259,6 +262,14 @@ namespace UnityEngine
                 }
             }
             foreach (var b in behaviours.Where(b => b.Enabled && b.Started)) Send(b, "Update");
+            try
+            {
+                AfterUpdate?.Invoke();
+            }
+            catch (Exception e)
+            {
+                Debug.LogException(e);
+            }
             foreach (var mb in behaviours.OfType<MonoBehaviour>()) RunInvokes(mb);
             ResumeCoroutines(behaviours, false);
             foreach (var b in ActiveBehaviours().Where(b => b.Enabled && b.Started)) Send(b, "LateUpdate");
