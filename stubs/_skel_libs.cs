@@ -1,4 +1,4 @@
-namespace UniRx { public class ReactiveProperty<T>{} public class ReactiveCommand<T>{} public class ReactiveCommand{} public struct Unit{} public static class Observable{} public static class Disposable{} public class CompositeDisposable{} public class MainThreadDispatcher{} public class Subject<T>{} public interface IReactiveProperty<T>{} public interface IReadOnlyReactiveProperty<T>{} }
+namespace UniRx { public class ReactiveProperty<T>{} public class ReactiveCommand<T>{} public class ReactiveCommand{} public static class Observable{} public static class Disposable{} public class CompositeDisposable{} public class MainThreadDispatcher{} public class Subject<T>{} public interface IReactiveProperty<T>{} public interface IReadOnlyReactiveProperty<T>{} }
 namespace UniRx.Triggers { public class ObservableEventTrigger{} }
 namespace Svelto.Tasks { public interface IRunner{} } namespace Svelto.Tasks.Unity { public class X{} }
 namespace SFB { public struct ExtensionFilter{} public static class StandaloneFileBrowser{} }

@@ -1,7 +1,7 @@
 namespace UnityEngine {
 public class Texture:Object{} public class Texture2D:Texture{} public enum TextureFormat{} public class RenderTexture:Texture{} public struct RenderTextureDescriptor{} public class Camera:Behaviour{} public static class Graphics{}
 public class AudioClip:Object{} public class AudioSource:Behaviour{} public enum FFTWindow{} public static class Microphone{} public class Animation:Behaviour{} public class AnimationClip:Object{} public class AnimationState{}
-public class Font:Object{} public enum FontStyle{Normal} public enum TextAnchor{UpperCenter} public class TextGenerator{} public struct TextGenerationSettings{} public class Canvas:Behaviour{} public class CanvasGroup:Behaviour{}
+public class Font:Object{} public enum FontStyle{Normal,Bold,Italic,BoldAndItalic} public enum TextAnchor{UpperCenter} public class TextGenerator{} public struct TextGenerationSettings{} public class Canvas:Behaviour{} public class CanvasGroup:Behaviour{}
 public static class Resources{} public static class PlayerPrefs{} public static class JsonUtility{} public class WWW{} public class WWWForm{}
 public static class RectTransformUtility{} public class Sprite:Object{}
 }
