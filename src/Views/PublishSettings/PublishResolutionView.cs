@@ -60,10 +60,10 @@ namespace TelneMex.Views.PublishSettings
 
         private void FillPresetList()
         {
-            var keys = Configuration.MainStorage.Query<TemplateClub.Models.AuthData>().ToArray();
+            var keys = Configuration.MainStorage.Query<LorviVik.Models.AuthData>().ToArray();
             if (keys.Any())
             {
-                var authData = Configuration.MainStorage.Get<TemplateClub.Models.AuthData>(keys[0]);
+                var authData = Configuration.MainStorage.Get<LorviVik.Models.AuthData>(keys[0]);
                 _hasAgency = authData != null && authData.HasAgency;
             }
             else

@@ -1,0 +1,17 @@
+// The scenes of the build, in build order. Unity scene files are not written: each scene is its root
+// objects and the links between them; what a scene leaves empty the engine stand-in fills (DESIGN.md).
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+namespace TelneMex.Player
+{
+    public static class Scenes
+    {
+        public const string First = "Start";
+
+        public static void Register()
+        {
+            SceneManager.AddScene(First, () => new GameObject("DefaultFontLoader").AddComponent<DefaultFontLoader>());
+        }
+    }
+}
