@@ -198,6 +198,13 @@ namespace UnityEngine
             return default;
         }
 
+        public T[] GetComponentsInParent<T>()
+        {
+            var found = new List<T>();
+            for (var t = transform; t != null; t = t.parent) found.AddRange(t.gameObject.GetComponents<T>());
+            return found.ToArray();
+        }
+
         public static GameObject Find(string name)
         {
             foreach (var go in Engine.AllGameObjects())
@@ -240,6 +247,8 @@ namespace UnityEngine
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => Owner.GetComponentsInChildren<T>(includeInactive);
 
         public T GetComponentInParent<T>() => Owner.GetComponentInParent<T>();
+
+        public T[] GetComponentsInParent<T>() => Owner.GetComponentsInParent<T>();
     }
 
     public class Behaviour : Component
