@@ -1,5 +1,0 @@
-namespace UniRx.Triggers { public class ObservableEventTrigger{} }
-namespace TMPro { public class TMP_InputField{} }
-namespace TextFx { public class TextFxUGUI:UnityEngine.UI.Text{} public class LetterAnimation{} public class LetterAction{} public class TextFxAnimationManager{} }
-namespace UnityEngine.UI.Extensions { public class ReorderableList{} public class UILineRenderer{} } namespace UnityEngine.UI.Extensions.Tweens { public class X{} }
-namespace UnityEngine.UI { public abstract class LoopScrollRect:EventSystems.UIBehaviour{protected abstract float GetSize(RectTransform item);protected abstract float GetDimension(Vector2 vector);protected abstract Vector2 GetVector(float value);protected abstract bool UpdateItems(Bounds viewBounds, Bounds contentBounds);} public abstract class LoopScrollDataSource{public abstract void ProvideData(Transform t,int i);} public abstract class LoopScrollPrefabSource{public abstract GameObject GetObject(int i);public abstract void ReturnObject(Transform t);} }
