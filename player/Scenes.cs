@@ -12,6 +12,11 @@ namespace TelneMex.Player
         public static void Register()
         {
             SceneManager.AddScene(First, () => new GameObject("DefaultFontLoader").AddComponent<DefaultFontLoader>());
+            SceneManager.AddScene("Preload", PreloadScene.Build);
+            SceneManager.AddScene(Constants.DASHBOARD_SCENE, DashboardScene.Build);
+            SceneManager.AddScene(Constants.WORKINGREGION_SCENE, WorkingRegionScene.Build);
+            SceneManager.AddScene("TestAnimation", TestAnimationScene.Build);
+            SceneManager.AddScene("VideoDebug", VideoDebugScene.Build);
         }
     }
 }

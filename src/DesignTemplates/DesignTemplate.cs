@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using JetBrains.Annotations;
 
 namespace TelneMex.DesignTemplates
@@ -25,6 +26,11 @@ namespace TelneMex.DesignTemplates
         public string Id { get; private set; }
         public string Name { get; set; }
         public abstract PatternType Type { get; }
+
+        /// <summary>
+        /// The stored resources the template shows, as (key, storage type) pairs; null for none.
+        /// </summary>
+        public virtual IEnumerable<KeyValuePair<object, Type>> LinkedResources => null;
         
         #region Serialize
 

@@ -40,6 +40,10 @@ namespace TelneMex.DesignTemplates
         // ReSharper disable once InconsistentNaming
         public Texture2D Image { get; private set; }
         public ImageTransform Size { get; private set; }
+        public string ImageId { get; set; }
+
+        public override IEnumerable<KeyValuePair<object, Type>> LinkedResources =>
+            new[] { new KeyValuePair<object, Type>(ImageId, typeof(Texture2D)) };
         #endregion
 
         #region Serialize

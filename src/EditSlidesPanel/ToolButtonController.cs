@@ -1,6 +1,6 @@
 using TelneMex.Core.Data;
 using TelneMex.UI.Slides;
-using Configuration;
+using static TelneMex.Configuration;
 using UnityEngine;
 using UnityEngine.UI;
 

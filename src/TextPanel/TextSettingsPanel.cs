@@ -73,7 +73,7 @@ namespace TelneMex.TextPanel
                 return;
             }
 
-            if (!slideEvent.ListOfUpdatedSlides.Contains(item => item != null && String.Equals(item.Id, SlidesManager.Instance.SelectedSlide.Data.Id)))
+            if (!slideEvent.ListOfUpdatedSlides.Any(item => item != null && String.Equals(item.Id, SlidesManager.Instance.SelectedSlide.Data.Id)))
             {
                 return;
             }
@@ -489,7 +489,7 @@ namespace TelneMex.TextPanel
                     }
 
                     var id = _textElement.Data.UniqueIdentifier;
-                    var slideView = SlidesManager.Instance.Collection.AllSlideControllers.FirstOrDefault(controller => controller.ElementList.Contains(element => string.Equals(element.Data.UniqueIdentifier, id)));
+                    var slideView = SlidesManager.Instance.Collection.AllSlideControllers.FirstOrDefault(controller => controller.ElementList.Any(element => string.Equals(element.Data.UniqueIdentifier, id)));
                     if (slideView == null)
                     {
                         return;

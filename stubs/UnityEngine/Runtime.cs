@@ -196,3 +196,11 @@ namespace UnityEngine
         public static void SetCursor(Texture2D texture, Vector2 hotspot, CursorMode cursorMode) { }
     }
 }
+
+namespace UnityEngine
+{
+    public class MissingComponentException : System.Exception
+    {
+        public MissingComponentException(string message) : base(message) { }
+    }
+}

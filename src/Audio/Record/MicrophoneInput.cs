@@ -143,7 +143,7 @@ namespace TelneMex.Audio.Record
 				}
 			}
 			_microphoneData.LevelMax = levelMax;
-			Configuration.MainStorage.SubscriberManager.ObjectWasModified(this, null, _microphoneData, typeof(MicrophoneData));
+			Configuration.MainStorage.SubscriberManager.ObjectWasModified<string, MicrophoneData>(this, null, _microphoneData, typeof(MicrophoneData));
 		}
 
 		[PublicAPI]

@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Text;
+using System.Xml.Serialization;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Serialization;
 
@@ -11,8 +12,9 @@ namespace TelneMex.Core.Data
 {
     /// <summary>
     /// Stores an object as JSON naming its concrete class, so a value read as its base type or as
-    /// object comes back as its own class. It keeps public fields and properties with any setter,
-    /// and creates objects through non-public parameterless constructors too.
+    /// object comes back as its own class. It keeps public fields and properties with any setter
+    /// (not engine objects, not [XmlIgnore] members), and creates objects through non-public
+    /// parameterless constructors too.
     /// </summary>
     public class JsonFormatter : IFormatter
     {
@@ -67,6 +69,9 @@ namespace TelneMex.Core.Data
                     property.Writable = info.GetSetMethod(true) != null;
                     property.Ignored |= !property.Writable;
                 }
+                // Engine objects are stored on their own, and [XmlIgnore] members are runtime state.
+                property.Ignored |= typeof(UnityEngine.Object).IsAssignableFrom(property.PropertyType)
+                                    || member.IsDefined(typeof(XmlIgnoreAttribute), true);
                 return property;
             }
         }

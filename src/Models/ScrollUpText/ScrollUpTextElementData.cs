@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using TelneMex.Core.Data;
 using TelneMex.EditingFrame;
 using TelneMex.Models.RichText;
 using TelneMex.Presentations;

@@ -1,3 +1,4 @@
+using TelneMex.Core.Data;
 using TelneMex.Models.AudioTrack;
 using TelneMex.Models.Track;
 using JetBrains.Annotations;

@@ -2,7 +2,6 @@ using TelneMex.Core.Data;
 using TelneMex.Internationalization;
 using TelneMex.Presentations;
 using TelneMex.UI.Alerts;
-using TelneMex.UI.TemplateSelector;
 using TelneMex.Utils.WindowManager;
 using JetBrains.Annotations;
 using UnityEngine;

@@ -1,5 +1,4 @@
 using TelneMex.UI.CreateProject;
-using TelneMex.UI.TemplateSelector;
 using JetBrains.Annotations;
 using UnityEngine;
 

@@ -1,6 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
+using TelneMex.Core.Data;
 using TelneMex.Pixabay;
 using TelneMex.Utils;
 using TelneMex.Utils.UI;

@@ -55,7 +55,7 @@ namespace TelneMex.UI.Slides
         [NotNull]
         public SlideData Data { get; private set; }
         [NotNull]
-        public IEnumerable<BaseSlideElementController> ElementList { get { return _elementList; } }
+        public ICollection<BaseSlideElementController> ElementList { get { return _elementList; } }
         public WatermarkElement Watermark { get; private set; }
         [CanBeNull]
         public Texture2D Thumbnail { get; private set; }

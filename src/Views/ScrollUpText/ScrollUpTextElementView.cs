@@ -1,9 +1,7 @@
 using System;
-using TelneMex.Basics.Dispose;
 using TelneMex.EditingFrame;
 using TelneMex.Models.ScrollUpText;
 using TelneMex.SlideElements;
-using TelneMex.Utils.UIExtensions;
 using JetBrains.Annotations;
 using UnityEngine;
 using UnityEngine.EventSystems;

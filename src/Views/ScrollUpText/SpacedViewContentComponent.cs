@@ -1,4 +1,3 @@
-using TelneMex.Core.Presentation;
 using TelneMex.Models.ScrollUpText;
 using TelneMex.Utils.Text;
 using UnityEngine;

@@ -1,3 +1,4 @@
+using System;
 using TelneMex.Models;
 using TelneMex.Models.Track;
 using TelneMex.UI.Common.LoopScrollView;

@@ -94,7 +94,7 @@ namespace TelneMex.Views.Video
             return Observable.Create<VideoStreamList>(
                 observer =>
                 {
-                    return ProcessOutput(FfmpegMain.FfPpbePath, $"-v quiet -print_format xml -show_streams \"{EscapeArgument(path)}\"")
+                    return ProcessOutput(FfmpegMain.FfProbePath, $"-v quiet -print_format xml -show_streams \"{EscapeArgument(path)}\"")
                         .Subscribe(
                             processOutput =>
                             {

@@ -1,0 +1,10 @@
+// The Dashboard scene.
+namespace TelneMex.Player
+{
+    public static class DashboardScene
+    {
+        public static void Build()
+        {
+        }
+    }
+}

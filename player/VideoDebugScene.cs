@@ -1,0 +1,10 @@
+// The VideoDebug scene.
+namespace TelneMex.Player
+{
+    public static class VideoDebugScene
+    {
+        public static void Build()
+        {
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace TelneMex.DesignTemplates
+{
+    /// <summary>
+    /// A slide background.
+    /// </summary>
+    public interface IPattern
+    {
+    }
+}

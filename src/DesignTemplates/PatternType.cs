@@ -1,0 +1,11 @@
+namespace TelneMex.DesignTemplates
+{
+    public enum PatternType
+    {
+        Image,
+        Solid,
+        Gradient,
+        Preset,
+        Kinetic
+    }
+}

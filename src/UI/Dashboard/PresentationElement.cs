@@ -1,0 +1,9 @@
+// SKELETON
+using UnityEngine;
+
+namespace TelneMex.UI.Dashboard
+{
+    public class PresentationElement : MonoBehaviour
+    {
+    }
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace TelneMex.UI.DesignSettings
+{
+    /// <summary>
+    /// A cell of a design panel.
+    /// </summary>
+    public abstract class BaseDesignCell : MonoBehaviour
+    {
+    }
+}

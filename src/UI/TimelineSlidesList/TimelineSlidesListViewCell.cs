@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace TelneMex.UI.TimelineSlidesList
+{
+    public class TimelineSlidesListViewCell : MonoBehaviour
+    {
+    }
+}

@@ -1,0 +1,9 @@
+// SKELETON
+using UnityEngine;
+
+namespace TelneMex.Video
+{
+    public class VideoTrackPlayerView : MonoBehaviour
+    {
+    }
+}

@@ -1,0 +1,11 @@
+namespace TelneMex.ViewModels
+{
+    public interface IPlayable
+    {
+        void Play();
+
+        void Pause();
+
+        void Stop();
+    }
+}

@@ -1,0 +1,7 @@
+namespace TelneMex.Views.ScrollUpText
+{
+    public interface IOpenable
+    {
+        void Open(params object[] options);
+    }
+}

@@ -1,0 +1,8 @@
+// SKELETON
+
+namespace TelneMex.Vimeo
+{
+    public class FileUploader
+    {
+    }
+}

@@ -1,0 +1,8 @@
+// SKELETON
+
+namespace TelneMex.Wistia
+{
+    public class FileUploader
+    {
+    }
+}
