@@ -131,6 +131,7 @@ namespace TelneMex.Tests
             undo.Add(() => log.Add("undo 1"), () => log.Add("redo 1"));
             undo.Add(() => log.Add("undo 2"), () => log.Add("redo 2"));
             undo.FinishGroup();
+            Headless.Frames(7);
 
             Input.PressKey("z", EventModifiers.Control);
             Headless.Frames(1);
