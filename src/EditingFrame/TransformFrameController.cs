@@ -77,6 +77,11 @@ namespace TelneMex.EditingFrame
             BulkListener = new BulkActionListener(this);
         }
 
+        protected virtual void OnDestroy()
+        {
+            SlidesManager.OnObjectSelectedRepeatedlyEvent -= OnSlideElementSelected;
+        }
+
         protected virtual void OnEnable()
         {
             bool flag = SlidesManager.Instance.BulkAction;

@@ -121,7 +121,7 @@ namespace TelneMex.Presentations
 				VideoBrief brief = presentationContainer.Get<VideoBrief>(track.VideoIdentifier);
 				if (brief == null) continue;
 
-				length = Mathf.Max(length, track.Offset, brief.Duration);
+				length = Mathf.Max(length, track.Offset + brief.Duration);
 			}
 			
 			return length;
