@@ -4,7 +4,8 @@
 //                            or a Dropdown (index or option text); only active, interactable controls
 //   call PATH METHOD [ARGS]  a handler of a component on that object, as a button wired to it in the scene
 //                            would (inactive objects too); "click" clicks a Button; pointerdown, pointerup,
-//                            pointerclick, begindrag, drag, enddrag [X Y] send pointer events
+//                            pointerclick, begindrag, drag, enddrag [X Y] send pointer events; a list drop
+//                            argument is CELLPATH,FROM,TO
 //   key KEY[+MODIFIERS]      a key press (modifiers ctrl, shift, alt, cmd)
 //   wait SECONDS             let frames run
 //   quit
@@ -18,6 +19,7 @@ using System.Text;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
+using UnityEngine.UI.Extensions;
 
 namespace TelneMex.Player
 {
@@ -265,6 +267,13 @@ namespace TelneMex.Player
             {
                 var f = Floats();
                 return new Quaternion(f[0], f[1], f[2], f[3]);
+            }
+            if (type == typeof(ReorderableList.ReorderableListEventStruct))
+            {
+                var parts = text.Split(',');
+                var cell = Find(parts[0], false);
+                return new ReorderableList.ReorderableListEventStruct
+                    { SourceObject = cell, DroppedObject = cell, FromIndex = int.Parse(parts[1], Invariant), ToIndex = int.Parse(parts[2], Invariant) };
             }
             if (type == typeof(Color)) return ColorUtility.TryParseHtmlString(text, out var c) ? c : throw new FormatException(text);
             try

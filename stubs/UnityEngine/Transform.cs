@@ -183,7 +183,7 @@ namespace UnityEngine
         {
             get
             {
-                var size = AnchorMaxPosition - AnchorMinPosition + m_SizeDelta;
+                var size = Vector2.Scale(m_AnchorMax - m_AnchorMin, ParentRect.size) + m_SizeDelta;
                 return new Rect(-m_Pivot.x * size.x, -m_Pivot.y * size.y, size.x, size.y);
             }
         }

@@ -71,7 +71,6 @@ namespace TelneMex.UI.Slides
         private void Add(SlideData data, int position)
         {
             var slide = Object.Instantiate(_owner.SlidePrefab, _owner.SlidesLayer, false).GetComponent<SlideController>();
-            slide.name = "Slide";
             var background = Object.Instantiate(_owner.BackgroundPrefab, _owner.BackgroundsLayer, false);
             background.name = "Background";
             var watermarkLayer = Object.Instantiate(_owner.WatermarkLayerPrefab, _owner.WatermarksLayer, false);
@@ -248,7 +247,10 @@ namespace TelneMex.UI.Slides
         private void DidChangeOrder()
         {
             for (var i = 0; i < _slides.Count; i++)
+            {
                 _slides[i].Data?.DidChangeOrder(i);
+                _slides[i].name = "Slide" + (i + 1);
+            }
         }
     }
 }

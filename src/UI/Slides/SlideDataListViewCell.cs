@@ -17,6 +17,8 @@ namespace TelneMex.UI.Slides
             set
             {
                 _content = value;
+                if (value != null)
+                    name = "Cell" + (value.Order + 1);
                 SetupContent();
             }
         }
