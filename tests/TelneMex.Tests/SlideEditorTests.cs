@@ -294,6 +294,14 @@ namespace TelneMex.Tests
             Assert.False(controls.gameObject.activeSelf);
             Manager.BulkAction = false;
             Assert.True(controls.gameObject.activeSelf);
+
+            Headless.Frames(7);
+            Input.PressKey("Delete");
+            Headless.Frames(1);
+            Assert.Empty(Manager.SelectedSlide.ElementList);
+            Assert.Empty(Manager.AllElements);
+            Assert.Null(Manager.SelectedObject);
+            Assert.False(controls.gameObject.activeSelf);
         }
 
         [Fact]

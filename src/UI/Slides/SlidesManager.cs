@@ -130,8 +130,6 @@ namespace TelneMex.UI.Slides
         private void OnDestroy()
         {
             HotKeysManager.OnDeletePressed -= OnDeletePressed;
-            if (Instance == this)
-                Instance = null;
         }
 
         private void LateUpdate()
