@@ -103,8 +103,8 @@ namespace TelneMex.Audio
 
                 var offset = _audioClip.samples - graphStatus.Remaind;
                 _audioClip.GetData(graphStatus.Chunk, offset);
-                var samplesRead = Math.Min(graphStatus.Chunk.Length, graphStatus.Remaind);
-                graphStatus.Remaind -= samplesRead;
+                var samplesRead = Math.Min(graphStatus.Chunk.Length, graphStatus.Remaind * channelCount);
+                graphStatus.Remaind -= samplesRead / channelCount;
 
                 var isTextureDrawNeeded = false;
                 for (var i = 0; i < (samplesRead / channelCount); i++)
@@ -187,7 +187,7 @@ namespace TelneMex.Audio
             gh.Width = width;
             gh.Height = height;
             gh.Remaind = samplesCount;
-            gh.PerColumn = Mathf.FloorToInt(samplesCount/(channelCount*1f)/width);
+            gh.PerColumn = Mathf.FloorToInt(samplesCount / (float)width);
             gh.NumOfRead = 0;
             gh.Bounds = new float[2];
             gh.ColumnCounter = 0;

@@ -92,7 +92,7 @@ namespace TelneMex.Audio
 
             for (i = 1; i <= outAudioList.Count; i++)
             {
-                optMix += string.Format("[{0}:a]volume={1}[a{0}]; ", i, outAudioList[i - 1].Value);
+                optMix += string.Format(new CultureInfo("en-US"), "[{0}:a]volume={1}[a{0}]; ", i, outAudioList[i - 1].Value);
             }
 
             for (i = 0; i <= outAudioList.Count; i++)

@@ -149,7 +149,6 @@ namespace TelneMex.Audio.Record
 		[PublicAPI]
 		public void StopRecord()
 		{
-			IsPaused = false;
 			if (_visualizer != null)
 			{
 				_visualizer.enabled = true;
@@ -158,6 +157,7 @@ namespace TelneMex.Audio.Record
 			// Microphone.End. The final Record collects samples written since the last tick.
 			CancelInvoke("Record");
 			this.Record();
+			IsPaused = false;
 			Microphone.End(_microphone);
 			MicrophoneSource.Stop();
 			// Builds a mono clip from the collected samples. When nothing was collected, the

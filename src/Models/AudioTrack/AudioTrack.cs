@@ -10,7 +10,7 @@ using TelneMex.Presentations;
 namespace TelneMex.Models.AudioTrack
 {
     [Serializable]
-    public class AudioTrack : Track.Track, IAudioIdentifier, ILoudnessMutable
+    public class AudioTrack : Track.Track, IAudioIdentifier, ILoudnessMutable, IReactiveLoudness
     {
         /// <summary> Json key. Identifies the audio identifier property. </summary>
         private const string _AUDIO_TRACK_AUDIO_KEY = "Uid";

@@ -11,6 +11,12 @@ namespace TelneMex.Models.Video
     {
         [XmlEnum("video")]      Video,
 
-        [XmlEnum("audio")]      Audio
+        [XmlEnum("audio")]      Audio,
+
+        [XmlEnum("data")]       Data,
+
+        [XmlEnum("subtitle")]   Subtitle,
+
+        [XmlEnum("attachment")] Attachment
     }
 }

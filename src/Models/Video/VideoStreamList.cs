@@ -9,7 +9,7 @@ namespace TelneMex.Models.Video
         [XmlArrayItem("stream")]
         public VideoStreamData[] VideoStreamDataList;
 
-        [XmlAttribute("error")]
+        [XmlElement("error")]
         public ErrorData Error;
     }
 }

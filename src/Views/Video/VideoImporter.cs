@@ -116,7 +116,7 @@ namespace TelneMex.Views.Video
 
                                     observer.OnCompleted();
                                 }
-                            });
+                            }, observer.OnError);
                 });
         }
 
