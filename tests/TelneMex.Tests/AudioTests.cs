@@ -1,0 +1,165 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using TelneMex.Audio;
+using TelneMex.Core.Data;
+using TelneMex.Models.Audio;
+using TelneMex.Models.AudioTrack;
+using TelneMex.Models.Track;
+using TelneMex.Presentations;
+using Svelto.Tasks;
+using UnityEngine;
+using Xunit;
+
+namespace TelneMex.Tests
+{
+    /// <summary>Media the tests make with ffmpeg, and what they read back.</summary>
+    internal static class Media
+    {
+        public static readonly string Folder = Path.Combine(Headless.DataFolder, "media");
+
+        /// <summary>Runs ffmpeg with the arguments (output last) and returns the output's path.</summary>
+        public static string Make(string name, string arguments)
+        {
+            Directory.CreateDirectory(Folder);
+            var path = Path.Combine(Folder, name);
+            Run("ffmpeg", $"-v error -y {arguments} \"{path}\"");
+            return path;
+        }
+
+        public static string Run(string program, string arguments)
+        {
+            var info = new ProcessStartInfo(program, arguments) { RedirectStandardOutput = true, RedirectStandardInput = true, UseShellExecute = false };
+            using var process = Process.Start(info);
+            var output = process.StandardOutput.ReadToEnd();
+            process.WaitForExit();
+            return output;
+        }
+
+        public static float Duration(string path) =>
+            float.Parse(Run("ffprobe", $"-v error -show_entries format=duration -of csv=p=0 \"{path}\"").Trim(), CultureInfo.InvariantCulture);
+
+        /// <summary>The text of the alert on screen, or null.</summary>
+        public static string Alert() =>
+            Engine.RootObjects.Where(go => go.name == "Alert").Select(go => go.transform.Find("Text").GetComponent<UnityEngine.UI.Text>().text).LastOrDefault();
+
+        /// <summary>A fresh current presentation, as the dashboard opens one.</summary>
+        public static Presentation NewPresentation()
+        {
+            var presentation = new Presentation(Guid.NewGuid().ToString());
+            Presentation.SetCurrentPresentation(presentation);
+            return presentation;
+        }
+
+        public static string Library(Presentation presentation) => Path.Combine(PresentationManager.GetPresentationRootPath(presentation.Id), "AudioLibrary");
+    }
+
+    public class AudioTests
+    {
+        private static AudioFileDescription Import(string path)
+        {
+            AudioFileDescription result = null;
+            Exception error = null;
+            Presentation.Current.AudioManager.Import(new Uri(path), (description, e) => { result = description; error = e; });
+            Headless.Until(() => result != null || error != null);
+            Assert.Null(error);
+            return result;
+        }
+
+        [Fact]
+        public void ImportOfANonAudioFileAlertsWithFfmpegsMessageAndAddsNothing()
+        {
+            Headless.Reset();
+            var presentation = Media.NewPresentation();
+            var path = Path.Combine(Media.Folder, "not-audio.wav");
+            Directory.CreateDirectory(Media.Folder);
+            File.WriteAllText(path, "just text");
+
+            presentation.AudioManager.Import(new Uri(path), AudioTrackHelper.DidImportAudio);
+            Headless.Until(() => Media.Alert() != null);
+
+            Assert.Contains("Invalid data found", Media.Alert());
+            Assert.Empty(Directory.GetFiles(Media.Library(presentation)));
+            Assert.Empty(presentation.Container.Query<AudioFileDescription>());
+            Assert.Equal(0, presentation.AudioTracks.Count);
+        }
+
+        [Fact]
+        public void ClipLoadsFromTheLibraryOncePerMode()
+        {
+            Headless.Reset();
+            Media.NewPresentation();
+            var description = Import(Media.Make("load.ogg", "-f lavfi -i sine=frequency=330:duration=1.5 -ac 2 -c:a libvorbis"));
+
+            var items = new List<AudioItem>();
+            CommonAudioManager.LoadNonStraem(description, items.Add);
+            Headless.Until(() => items.Count == 1);
+            CommonAudioManager.LoadNonStraem(description, items.Add);
+            CommonAudioManager.LoadStream(description, items.Add);
+            Headless.Until(() => items.Count == 3);
+
+            Assert.Equal("load", items[0].Clip.name);
+            Assert.Equal(2, items[0].Clip.channels);
+            Assert.InRange(items[0].Clip.length, 1.4f, 1.6f);
+            Assert.Same(items[0].Clip, items[1].Clip);
+            Assert.NotSame(items[0].Clip, items[2].Clip);
+        }
+
+        [Fact]
+        public void WaveformShowsBarsWhereAStereoClipIsLoud()
+        {
+            Headless.Reset();
+            Media.NewPresentation();
+            const string loud = "if(between(t\\,1.0\\,1.4)\\,0.9*sin(2*PI*440*t)\\,0)";
+            var description = Import(Media.Make("wave.ogg", $"-f lavfi -i \"aevalsrc={loud}|{loud}:s=44100:d=2\" -c:a libvorbis"));
+
+            var graph = new AudioGraphGenerator(100, description.UniqueIdentifier, StandardSchedulers.coroutineScheduler);
+            int Green(int x) => Enumerable.Range(0, 16).Count(y => graph.AudioTexture.GetPixel(x, y) == Color.green);
+            Headless.Until(() => Green(99) > 0);
+
+            Assert.All(Enumerable.Range(52, 17), x => Assert.Equal(15, Green(x)));
+            Assert.All(Enumerable.Range(0, 48).Concat(Enumerable.Range(72, 28)), x => Assert.Equal(1, Green(x)));
+        }
+
+        private class Placed : ITrack, ILoudness
+        {
+            public float Offset { get; set; }
+            public float Duration { get; set; }
+            public float Loudness { get; set; }
+        }
+
+        [Fact]
+        public void MixPadsEachFileByItsOffsetInACommaDecimalCulture()
+        {
+            Headless.Reset();
+            var culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                var tone = Media.Make("mix.ogg", "-f lavfi -i sine=duration=1 -c:a libvorbis");
+                var final = Path.Combine(Media.Folder, "final.mp3");
+                var files = new[] { new KeyValuePair<string, ITrack>(tone, new Placed { Offset = 1.5f, Duration = 1, Loudness = 0.5f }) };
+                var host = new GameObject("Host").AddComponent<AudioManager>();
+                bool done = false;
+                host.StartCoroutine(Run(new AudioMixer().StartProcessAsync(3, files, final), () => done = true));
+                Headless.Until(() => done);
+
+                Assert.True(File.Exists(final));
+                Assert.InRange(Media.Duration(final), 2.4, 3.2);
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
+        }
+
+        private static System.Collections.IEnumerator Run(System.Collections.IEnumerator inner, Action done)
+        {
+            yield return inner;
+            done();
+        }
+    }
+}
