@@ -41,9 +41,13 @@ namespace TelneMex.Player
             input.Set("_audioSource", microphoneSource).Set("_visualizer", visualizer);
             visualizer.Set("_input", input);
 
-            // The window stays active (its coroutine runs the 3-2-1); its panel is shown and hidden.
-            var microphonePanel = Add<MicrophonePanel>("MicrophonePanel", audio);
-            var panel = Node("Panel", microphonePanel.transform, false).transform;
+            // The window starts inactive; its button activates it (OnEnable starts the microphone) and shows it.
+            // Hiding hides only its panel, so the window's coroutine (the 3-2-1) runs on.
+            var microphonePanel = Add<MicrophonePanel>("MicrophonePanel", audio, false);
+            var open = Add<Button>("RecordAudio", audio).onClick;
+            open.Wire(microphonePanel.gameObject, nameof(GameObject.SetActive), true);
+            open.Wire(microphonePanel, nameof(MicrophonePanel.ShowWindow));
+            var panel = Node("Panel", microphonePanel.transform).transform;
             var dropdown = Add<Dropdown>("Microphones", panel);
             dropdown.onValueChanged.Wire(microphonePanel, nameof(MicrophonePanel.OnMicrophoneChanged));
             Add<Button>("Record", panel).onClick.Wire(microphonePanel, nameof(MicrophonePanel.OpenRecordAudioPanel));

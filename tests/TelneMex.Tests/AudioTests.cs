@@ -55,6 +55,20 @@ namespace TelneMex.Tests
         }
 
         public static string Library(Presentation presentation) => Path.Combine(PresentationManager.GetPresentationRootPath(presentation.Id), "AudioLibrary");
+
+        public static GameObject Find(string path) => Player.Commands.Find(path, false);
+
+        /// <summary>A typed "call PATH METHOD": a handler, "click" or a pointer event.</summary>
+        public static void Call(string path, string method) => new Player.Commands().Call(Find(path), method, new List<string>());
+
+        public static void Call(GameObject go, string method) => new Player.Commands().Call(go, method, new List<string>());
+
+        /// <summary>Runs frames while real time passes (the microphone's clock).</summary>
+        public static void RealTime(double seconds)
+        {
+            var end = DateTime.UtcNow.AddSeconds(seconds);
+            Headless.Until(() => DateTime.UtcNow >= end);
+        }
     }
 
     public class AudioTests
@@ -124,6 +138,119 @@ namespace TelneMex.Tests
             Assert.All(Enumerable.Range(0, 48).Concat(Enumerable.Range(72, 28)), x => Assert.Equal(1, Green(x)));
         }
 
+        [Fact]
+        public void ImportedFileBecomesAnUndoableTrackThatLengthensThePresentation()
+        {
+            var presentation = SlideEditorTests.OpenNew();
+            presentation.PresentationLength = 1;
+            presentation.AudioManager.Import(new Uri(Media.Make("import.wav", "-f lavfi -i sine=frequency=550:duration=2")), AudioTrackHelper.DidImportAudio);
+            Headless.Until(() => presentation.AudioTracks.Count == 1);
+
+            var track = presentation.AudioTracks[0];
+            Assert.Equal("import", presentation.Container.Get<AudioFileDescription>(track.AudioIdentifier).Name);
+            Assert.True(File.Exists(Path.Combine(Media.Library(presentation), track.AudioIdentifier + ".ogg")));
+            Assert.Equal((0f, "import"), (track.Offset, track.ObjectName));
+            Assert.InRange(track.Duration, 1.9f, 2.1f);
+            Assert.Equal(track.Duration, presentation.PresentationLength);
+            UndoController.Singleton.Undo();
+            Assert.Equal((0, 1f), (presentation.AudioTracks.Count, presentation.PresentationLength));
+            UndoController.Singleton.Redo();
+            Assert.Equal((1, track.Duration), (presentation.AudioTracks.Count, presentation.PresentationLength));
+        }
+
+        [Fact]
+        public void TrackRowFollowsItsTrackAndUndoesLoudnessAndRemoval()
+        {
+            var presentation = SlideEditorTests.OpenNew();
+            presentation.AudioManager.Import(new Uri(Media.Make("row.wav", "-f lavfi -i sine=frequency=660:duration=1")), AudioTrackHelper.DidImportAudio);
+            Headless.Until(() => presentation.AudioTracks.Count == 1);
+            var track = presentation.AudioTracks[0];
+            var content = Media.Find("Canvas/Audio/AudioTracks/Scroll/Content").transform;
+            var cell = content.GetComponentsInChildren<AudioViewCell>().Single();
+            Assert.Equal("row", cell.transform.Find("Name").GetComponent<UnityEngine.UI.Text>().text);
+
+            var slider = cell.transform.Find("Loudness").GetComponent<UnityEngine.UI.Slider>();
+            Media.Call(slider.gameObject, "pointerdown");
+            Media.Call(slider.gameObject, "begindrag");
+            slider.value = 0.3f;
+            Assert.Equal("30%", cell.GetComponentInChildren<VolumePopup>().GetComponentInChildren<UnityEngine.UI.Text>().text);
+            Media.Call(slider.gameObject, "enddrag");
+            Media.Call(slider.gameObject, "pointerup");
+            Headless.Frames(1);
+            Assert.Null(cell.GetComponentInChildren<VolumePopup>());
+            Assert.Equal(0.3f, track.Loudness);
+            UndoController.Singleton.Undo();
+            Assert.Equal((1f, 1f), (track.Loudness, slider.value));
+
+            Media.Call(cell.transform.Find("Remove").gameObject, "click");
+            Assert.Equal(0, presentation.AudioTracks.Count);
+            Assert.Empty(content.GetComponentsInChildren<AudioViewCell>());
+            UndoController.Singleton.Undo();
+            Assert.Same(track, content.GetComponentsInChildren<AudioViewCell>().Single().ReactiveTrack.Value);
+        }
+
+        private static void Record(double unpausedSeconds)
+        {
+            Media.Call("Canvas/Audio/RecordAudio", "click");
+            Input.PressKey("Return");
+            Headless.Frames(1);
+            Assert.Equal("3", Media.Find("Canvas/Audio/StartRecordAnimation/AnimationPanel/Count").GetComponent<UnityEngine.UI.Text>().text);
+            Headless.Frames(95);
+            Assert.True(Media.Find("Canvas/Audio/RecordAudioPanel/Panel").activeInHierarchy);
+            Media.RealTime(unpausedSeconds);
+        }
+
+        [Fact]
+        public void RecordingKeepsOnlyTheUnpausedAudio()
+        {
+            SlideEditorTests.OpenNew();
+            var label = Media.Find("Canvas/Audio/RecordAudioPanel/Panel/Pause/Label").GetComponent<UnityEngine.UI.Text>();
+            Record(0.6);
+            var device = Microphone.devices.Single();
+            Assert.Equal("Microphone #0: " + device, Media.Find("Canvas/Audio/MicrophonePanel/Panel/Microphones").GetComponent<UnityEngine.UI.Dropdown>().options.Single().text);
+            Assert.Equal(device, PlayerPrefs.GetString("microphoneName"));
+            foreach (var (pause, resume) in new[] { ("Record", "Pause"), ("Record", null) })
+            {
+                Input.PressKey("Space");
+                Headless.Frames(1);
+                Assert.Equal(pause, label.text);
+                Media.RealTime(1);
+                if (resume == null) break;
+                Input.PressKey("Space");
+                Headless.Frames(1);
+                Assert.Equal(resume, label.text);
+                Media.RealTime(0.6);
+            }
+            Media.Call("Canvas/Audio/RecordAudioPanel", "StopRecord");
+
+            var clip = Audio.Record.MicrophoneInput.Instance.MicrophoneSource.clip;
+            Assert.StartsWith("MICROPHONE", clip.name);
+            Assert.Equal(1, clip.channels);
+            Assert.InRange(clip.length, 1.1f, 1.6f);
+            Assert.True(Media.Find("Canvas/Audio/PlayerOfRecordedAudio/Panel").activeInHierarchy);
+        }
+
+        [Fact]
+        public void RecordingPlaysBackAndImportsAsAMicrophoneTrack()
+        {
+            var presentation = SlideEditorTests.OpenNew();
+            Record(1.2);
+            Media.Call("Canvas/Audio/RecordAudioPanel", "StopRecord");
+            var label = Media.Find("Canvas/Audio/PlayerOfRecordedAudio/Panel/PlayStop/Label").GetComponent<UnityEngine.UI.Text>();
+            Media.Call("Canvas/Audio/PlayerOfRecordedAudio", "PlayStopAudio");
+            Assert.Equal("Stop", label.text);
+            Headless.Frames(75);
+            Assert.Equal("Play", label.text);
+
+            Media.Call("Canvas/Audio/PlayerOfRecordedAudio", "ImportAudio");
+            Headless.Until(() => presentation.AudioTracks.Count == 1);
+            var track = presentation.AudioTracks[0];
+            Assert.StartsWith("MICROPHONE", track.ObjectName);
+            Assert.InRange(track.Duration, 1.1f, 1.5f);
+            Assert.True(File.Exists(Path.Combine(Media.Library(presentation), track.AudioIdentifier + ".ogg")));
+            Assert.False(Media.Find("Canvas/Audio/PlayerOfRecordedAudio/Panel").activeSelf);
+        }
+
         private class Placed : ITrack, ILoudness
         {
             public float Offset { get; set; }
@@ -132,7 +259,7 @@ namespace TelneMex.Tests
         }
 
         [Fact]
-        public void MixPadsEachFileByItsOffsetInACommaDecimalCulture()
+        public void MixIsWrittenInACommaDecimalCulture()
         {
             Headless.Reset();
             var culture = CultureInfo.CurrentCulture;
