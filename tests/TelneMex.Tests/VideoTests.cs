@@ -1,5 +1,10 @@
+using System;
 using System.IO;
 using System.Linq;
+using TelneMex.Video;
+using TelneMex.ViewModels;
+using TelneMex.Views.Video;
+using TelneMex.Views.VideoTrack;
 using TelneMex.Models.Video;
 using TelneMex.Models.VideoTrack;
 using TelneMex.Core.Data;
@@ -7,6 +12,7 @@ using TelneMex.Player;
 using TelneMex.Presentations;
 using TelneMex.UI.Alerts;
 using SFB;
+using UniRx;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -97,6 +103,108 @@ namespace TelneMex.Tests
                 CloseAlert();
                 Headless.Frames(1);
             }
+        }
+    
+        private static (Presentation, VideoTrackModel) ImportInEditor(string name, string arguments = Clip)
+        {
+            var presentation = SlideEditorTests.OpenNew();
+            Commands.Find("Canvas/Video/VideoManager", false).GetComponent<VideoManager>().ImportVideo(new Uri(Media.Make(name, arguments)));
+            Headless.Until(() => presentation.Container.Query<VideoTrackModel>().Any());
+            return (presentation, presentation.Container.Get<VideoTrackModel>(presentation.Container.Query<VideoTrackModel>().Single()));
+        }
+
+        [Fact]
+        public void LocalImportAddsTheVideoAndAnUndoableTrackThatLengthensThePresentation()
+        {
+            var presentation = SlideEditorTests.OpenNew();
+            presentation.PresentationLength = 1;
+            var clip = Media.Make("local.mp4", Clip);
+            Media.Call("Canvas/Video/AddVideo", "click");
+            Click("Canvas/Video/AddVideoPanel/Local", clip);
+            Assert.False(Commands.Find("Canvas/Video/AddVideoPanel", false).activeSelf);
+            Assert.Equal("Video importing", Get<Text>("Canvas/ProgressBar/Overlay/Title").text);
+            Assert.True(Commands.Find("Canvas/ProgressBar/Overlay", false).activeSelf);
+            Headless.Until(() => presentation.Container.Query<VideoTrackModel>().Any());
+
+            Assert.Equal(Media.Folder, PlayerPrefs.GetString("VideoImportPath"));
+            Assert.False(Commands.Find("Canvas/ProgressBar/Overlay", false).activeSelf);
+            var guid = presentation.Container.Query<VideoBrief>().Single();
+            var brief = presentation.Container.Get<VideoBrief>(guid);
+            Assert.Equal(new[] { brief.VideoId + ".mp4", brief.AudioTrackId + ".ogg" }.OrderBy(n => n),
+                Directory.GetFiles(VideoFolder(presentation)).Select(Path.GetFileName).OrderBy(n => n));
+            var track = presentation.Container.Get<VideoTrackModel>(presentation.Container.Query<VideoTrackModel>().Single());
+            Assert.Equal((guid, "local"), (track.VideoIdentifier, track.ObjectName));
+            Assert.Equal(brief.Duration, presentation.PresentationLength);
+            UndoController.Singleton.Undo();
+            Assert.Empty(presentation.Container.Query<VideoTrackModel>());
+            Assert.Equal(1f, presentation.PresentationLength);
+            UndoController.Singleton.Redo();
+            Assert.Single(presentation.Container.Query<VideoTrackModel>());
+            Assert.Equal(brief.Duration, presentation.PresentationLength);
+        }
+
+        [Fact]
+        public void VideoRowUndoesLoudnessBehindAndRemoval()
+        {
+            var (presentation, track) = ImportInEditor("row.mp4");
+            var content = Commands.Find("Canvas/Video/VideoTracks/Scroll/Content", false).transform;
+            var cell = content.GetComponentsInChildren<VideoTrackViewCell>().Single();
+            Assert.Equal("row", cell.transform.Find("Name").GetComponent<Text>().text);
+
+            var slider = cell.transform.Find("Loudness").GetComponent<Slider>();
+            Media.Call(slider.gameObject, "begindrag");
+            slider.value = 0.4f;
+            Media.Call(slider.gameObject, "enddrag");
+            Assert.Equal(0.4f, track.Loudness);
+            UndoController.Singleton.Undo();
+            Assert.Equal((1f, 1f), (track.Loudness, slider.value));
+
+            var behind = cell.transform.Find("Behind").gameObject;
+            Media.Call(behind, "pointerdown");
+            Headless.Frames(1);
+            Media.Call(behind, "pointerup");
+            Media.Call(behind, "pointerclick");
+            Assert.True(track.IsBehind);
+            UndoController.Singleton.Undo();
+            Assert.Equal((false, false), (track.IsBehind, behind.GetComponent<Toggle>().isOn));
+
+            Media.Call(cell.transform.Find("Remove").gameObject, "click");
+            Assert.Empty(presentation.Container.Query<VideoTrackModel>());
+            Assert.Empty(content.GetComponentsInChildren<VideoTrackViewCell>());
+            UndoController.Singleton.Undo();
+            Assert.Equal(track.UniqueIdentifier, ((VideoTrackModel)content.GetComponentsInChildren<VideoTrackViewCell>().Single().ReactiveTrack.Value).UniqueIdentifier);
+        }
+
+        [Fact]
+        public void SaveAfterRemovingTheTrackDeletesTheVideoFiles()
+        {
+            var (presentation, track) = ImportInEditor("purge.mp4");
+            Assert.Equal(2, Directory.GetFiles(VideoFolder(presentation)).Length);
+            Media.Call(Commands.Find("Canvas/Video/VideoTracks/Scroll/Content", false).GetComponentInChildren<VideoTrackViewCell>().transform.Find("Remove").gameObject, "click");
+            Media.Call("Canvas/SaveButton", "click");
+
+            Assert.Empty(Directory.GetFiles(VideoFolder(presentation)));
+            Assert.Empty(presentation.Container.Query<VideoBrief>());
+        }
+
+        [Fact]
+        public void VideoLayerGivesTheExportTheSoundOfEachVideoTrack()
+        {
+            var (presentation, track) = ImportInEditor("sound.mp4");
+            Get<VideoManager>("Canvas/Video/VideoManager").ImportVideo(new Uri(Media.Make("silent.mp4", "-f lavfi -i testsrc=size=64x48:rate=10:duration=1 -c:v libx264")));
+            Headless.Until(() => presentation.Container.Query<VideoTrackModel>().Count() == 2);
+
+            var view = PreviewPlayerProxy.Mediator.PlayableComponents.OfType<VideoTrackPlayerView>().Single();
+            var audio = view.GetAudio().Single();
+            Assert.Same(track, audio.Value);
+            Assert.Equal(Path.Combine(VideoFolder(presentation), presentation.Container.Get<VideoBrief>(track.VideoIdentifier).AudioTrackId + ".ogg"), audio.Key);
+            Assert.True(File.Exists(audio.Key));
+            view.Hide();
+            Assert.False(view.IsVisible());
+            Assert.Contains(view, PreviewPlayerProxy.Mediator.PlayableComponents);
+            var prepared = false;
+            view.Prepare(1).Subscribe(_ => prepared = true);
+            Assert.True(prepared);
         }
     }
 }
