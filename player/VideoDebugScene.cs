@@ -14,11 +14,9 @@ namespace TelneMex.Player
     {
         public static void Build()
         {
-            var root = Add<Canvas>("VideoDebug").transform;
-            var loader = Add<FullScreenProgressbarController>("Progressbar", root);
-            var overlay = Node("Overlay", loader.transform, false).transform;
-            loader.Set("_overlay", overlay.gameObject).Set("_background", Add<Image>("Background", overlay))
-                .Set("_title", Add<Text>("Title", overlay)).Set("_status", Add<Text>("Status", overlay)).Set("_progress", Add<Text>("Progress", overlay));
+            // The editor's base gives the SlidesManager what it needs, the progress bar and the save button.
+            var root = WorkingRegionBase.Build();
+            var loader = Find<FullScreenProgressbarController>(root);
 
             var manager = Add<VideoManager>("VideoManager", root).Set("_loader", loader).gameObject;
             Add<VideoTrackManager>("VideoTrackManager", root).Set("_videoManagerObject", manager);
@@ -34,7 +32,6 @@ namespace TelneMex.Player
                 .Set("_importResultLabel", Add<Text>("Result", t));
 
             Add<VideoTrackCreationTestController>("VideoTrackCreationTest", root);
-            Add<Button>("Save", root).onClick.Wire(Add<VideoTrackSavingTestController>("VideoTrackSavingTest", root), nameof(VideoTrackSavingTestController.OnClick));
         }
     }
 }

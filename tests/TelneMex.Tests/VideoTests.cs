@@ -41,22 +41,22 @@ namespace TelneMex.Tests
             Media.NewPresentation();
             Headless.Load("VideoDebug");
             var mov = Media.Make("alpha.mov", "-f lavfi -i testsrc=size=64x48:rate=10:duration=1 -f lavfi -i sine=duration=1 -c:v qtrle -pix_fmt argb -c:a pcm_s16le -timecode 00:00:00:00 -shortest");
-            var import = Get<Button>("VideoDebug/ImportVideoTest/Import");
+            var import = Get<Button>("Canvas/ImportVideoTest/Import");
 
-            Click("VideoDebug/ImportVideoTest/SelectVideo", mov);
+            Click("Canvas/ImportVideoTest/SelectVideo", mov);
             Assert.False(import.interactable);
-            Click("VideoDebug/ImportVideoTest/SelectDestination", Path.Combine(Media.Folder, "debug-import"));
+            Click("Canvas/ImportVideoTest/SelectDestination", Path.Combine(Media.Folder, "debug-import"));
             Assert.True(import.interactable);
             import.onClick.Invoke();
-            Assert.True(Commands.Find("VideoDebug/Progressbar/Overlay", false).activeSelf);
-            var result = Get<Text>("VideoDebug/ImportVideoTest/Result");
+            Assert.True(Commands.Find("Canvas/ProgressBar/Overlay", false).activeSelf);
+            var result = Get<Text>("Canvas/ImportVideoTest/Result");
             Headless.Until(() => result.text != "");
 
             var paths = result.text.Split('\n').Where(line => line != "").Select(line => line.Substring(line.IndexOf(": ") + 2)).ToArray();
             Assert.Equal(3, paths.Length);
             Assert.All(paths, path => Assert.True(File.Exists(path), result.text));
             Assert.All(paths, path => Assert.StartsWith(Path.Combine(Media.Folder, "debug-import"), path));
-            Assert.False(Commands.Find("VideoDebug/Progressbar/Overlay", false).activeSelf);
+            Assert.False(Commands.Find("Canvas/ProgressBar/Overlay", false).activeSelf);
         }
 
         [Fact]
@@ -64,7 +64,9 @@ namespace TelneMex.Tests
         {
             var presentation = Media.NewPresentation();
             Headless.Load("VideoDebug");
-            Click("VideoDebug/VideoStorageTest/Import", Media.Make("clip.mp4", Clip));
+            Headless.Frames(2);
+            presentation.PresentationLength = 1;
+            Click("Canvas/VideoStorageTest/Import", Media.Make("clip.mp4", Clip));
             Headless.Until(() => Media.Alert() != null);
 
             var guid = presentation.Container.Query<VideoBrief>().Single();
@@ -74,11 +76,12 @@ namespace TelneMex.Tests
             Assert.InRange(brief.Duration, 1.9f, 2.1f);
             Assert.True(File.Exists(Path.Combine(VideoFolder(presentation), brief.VideoId + ".mp4")));
             Assert.True(File.Exists(Path.Combine(VideoFolder(presentation), brief.AudioTrackId + ".ogg")));
-            Assert.False(Commands.Find("VideoDebug/Progressbar/Overlay", false).activeSelf);
+            Assert.False(Commands.Find("Canvas/ProgressBar/Overlay", false).activeSelf);
 
             Headless.Frames(2);
             var trackId = presentation.Container.Query<VideoTrackModel>().Single();
             Assert.Equal(guid, presentation.Container.Get<VideoTrackModel>(trackId).VideoIdentifier);
+            Assert.Equal(brief.Duration, presentation.PresentationLength);
             UndoController.Singleton.Undo();
             Assert.Empty(presentation.Container.Query<VideoTrackModel>());
             UndoController.Singleton.Redo();
@@ -94,11 +97,11 @@ namespace TelneMex.Tests
             File.WriteAllText(text, "no video here");
             foreach (var file in new[] { Media.Make("tone.mp3", "-f lavfi -i sine=duration=1"), text })
             {
-                Click("VideoDebug/VideoStorageTest/Import", file);
+                Click("Canvas/VideoStorageTest/Import", file);
                 Headless.Until(() => Media.Alert() != null);
 
                 Assert.Equal("Failed to import file as video", Media.Alert());
-                Assert.False(Commands.Find("VideoDebug/Progressbar/Overlay", false).activeSelf);
+                Assert.False(Commands.Find("Canvas/ProgressBar/Overlay", false).activeSelf);
                 Assert.Empty(presentation.Container.Query<VideoBrief>());
                 CloseAlert();
                 Headless.Frames(1);
