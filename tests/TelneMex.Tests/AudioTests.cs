@@ -249,6 +249,9 @@ namespace TelneMex.Tests
             Assert.InRange(track.Duration, 1.1f, 1.5f);
             Assert.True(File.Exists(Path.Combine(Media.Library(presentation), track.AudioIdentifier + ".ogg")));
             Assert.False(Media.Find("Canvas/Audio/PlayerOfRecordedAudio/Panel").activeSelf);
+            Input.PressKey("Return");
+            Headless.Frames(95);
+            Assert.False(Media.Find("Canvas/Audio/RecordAudioPanel/Panel").activeSelf);
         }
 
         private class Placed : ITrack, ILoudness

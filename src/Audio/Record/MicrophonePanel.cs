@@ -108,6 +108,7 @@ namespace TelneMex.Audio.Record
         {
             _panel.SetActive(false);
             MicrophoneInput.Instance.StopRecord();
+            base.HideWindow();
         }
 
         public override void OnReturnKeyCode()
