@@ -258,10 +258,7 @@ namespace TelneMex.SlideElements
                return;
             }
 
-            var bkp = WatermarkOpacitySlider.onValueChanged;
-            WatermarkOpacitySlider.onValueChanged = null;
-            WatermarkOpacitySlider.value = wmData.Opacity;
-            WatermarkOpacitySlider.onValueChanged = bkp;
+            WatermarkOpacitySlider.SetValueWithoutNotify(wmData.Opacity);
         }
 
         protected virtual void EnableAllWatermarksToggle(bool flag)

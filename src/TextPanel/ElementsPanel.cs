@@ -31,6 +31,11 @@ namespace TelneMex.TextPanel
             SlidesManager.OnObjectSelectedEvent += OnSlideElementSelected;
         }
 
+        private void OnDestroy()
+        {
+            SlidesManager.OnObjectSelectedEvent -= OnSlideElementSelected;
+        }
+
         private void Start()
         {
             _textSettings.Initialize();

@@ -226,6 +226,7 @@ namespace TelneMex.TextPanel
             _numberListStyle.onValueChanged = cachedToggleCallback;
 
             _colorController.SelectedColor = properties.FontColor;
+            _selectedColor = properties.FontColor;
             _colorController.OnOpenColorPicker = SelectTextColor;
             _colorController.OnColorChangedCallback = UpdateTextColor;
             _colorController.OnExitCallback = OnExitFromColorPicker;

@@ -1,20 +1,36 @@
-// SKELETON
 using System;
+using JetBrains.Annotations;
+using TelneMex.UI.ColorPicker;
 using UnityEngine;
+using UnityEngine.UI;
 
 namespace TelneMex.UI
 {
+    /// <summary>
+    /// A colour swatch that opens the colour picker; the owner sets the callbacks in code.
+    /// </summary>
     public class ColorPickerButton : MonoBehaviour
     {
+        [SerializeField] private Image _previewImage;
+
         public Color SelectedColor
         {
-            set => throw new NotImplementedException();
+            set { _previewImage.color = value; }
         }
 
         public Action OnOpenColorPicker;
         public Action<Color> OnColorChangedCallback;
         public Action OnExitCallback;
 
-        public void OnOpenColorPickerClick() => throw new NotImplementedException();
+        [UsedImplicitly]
+        public void OnOpenColorPickerClick()
+        {
+            OnOpenColorPicker?.Invoke();
+            ColorPickerHandler.Instance.Show(_previewImage.color, color =>
+            {
+                _previewImage.color = color;
+                OnColorChangedCallback?.Invoke(color);
+            }, OnExitCallback);
+        }
     }
 }

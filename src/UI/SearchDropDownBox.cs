@@ -79,6 +79,7 @@ namespace TelneMex.UI
             if (_currentIndex > -1)
             {
                 value = _currentIndex;
+                Close();
                 return;
             }
             Escape();
