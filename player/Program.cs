@@ -19,6 +19,7 @@ namespace TelneMex.Player
 
         public static int Main()
         {
+            Environment.SetEnvironmentVariable("PATH", Path.GetFullPath(Path.Combine(Application.streamingAssetsPath, "..", "stubs", "Opener")) + Path.PathSeparator + Environment.GetEnvironmentVariable("PATH"));
             Scenes.Register();
             StandaloneFileBrowser.Ask = prompt =>
             {

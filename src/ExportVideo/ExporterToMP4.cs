@@ -15,6 +15,7 @@ namespace TelneMex.ExportVideo
 
 		public override IEnumerator ExportVideo(IVideoSettingsModel videoSettings, UnityAction<string> successed, UnityAction<string> failed)
 		{
+			IsRequireStopExport = false;
 			var fullDestinationVideoPath = Path.Combine(
 				videoSettings.DestinationFolder,
 				videoSettings.OutputFileName + FileExtension);
@@ -75,7 +76,7 @@ namespace TelneMex.ExportVideo
 					ffmpegProcess.Refresh();
 					if (IsRequireStopExport)
 					{
-						ffmpegProcess.CloseMainWindow();
+						ffmpegProcess.Kill();
 					}
 				}
 			

@@ -255,9 +255,9 @@ namespace TelneMex.ExportVideo
 						OutputFileName = _publishSettings.FileName,
 						PresentationLength = Presentation.Current.PresentationLength,
 						TargetFps = _publishSettings.Fps,
-						Title = _publishSettings.MetaTitle,
-						Description = _publishSettings.MetaDescription,
-						Comment = _publishSettings.MetaKeywords,
+						Title = _publishSettings.IsMetaEnabled ? _publishSettings.MetaTitle : null,
+						Description = _publishSettings.IsMetaEnabled ? _publishSettings.MetaDescription : null,
+						Comment = _publishSettings.IsMetaEnabled ? _publishSettings.MetaKeywords : null,
 						VideoQuality = _publishSettings.VideoQuality,
 					};
 						

@@ -11,7 +11,7 @@ namespace TelneMex.Models.PublishSettings
     /// </summary>
     /// <remarks> Keep this class is sync with <see cref="UI.Windows.Publish.PublishView"/> content. </remarks>
     public class PublishSettingsData
-        : IPublishSettingsModelMutable
+        : IPublishSettingsModelMutable, IPublishResolutionSettingsMutable, ICloneable
     {
         /// <summary>
         ///     Current width in selected resolution prset.

@@ -3,6 +3,7 @@ using System.IO;
 using TelneMex.Core.Data;
 using TelneMex.Models;
 using TelneMex.UI.Alerts;
+using TelneMex.ViewModels.PublishSettings;
 using TelneMex.Vidello;
 using TelneMex.Youtube;
 using JetBrains.Annotations;
@@ -13,18 +14,23 @@ namespace TelneMex.UI.Publish
 {
 	public class PublishPanel : MonoBehaviour
 	{
+		[SerializeField] private PublishSettingsViewModel _publishSettings;
+
 		public string PresentationVideoPath { get; set; }
+
+		[UsedImplicitly]
+		public void OnPublish() => _publishSettings.Show(path => { PresentationVideoPath = path; gameObject.SetActive(true); });
 
 		[UsedImplicitly]
 		public void OnOpenVideo()
 		{
-			Process.Start(PresentationVideoPath);
+			Process.Start(new ProcessStartInfo(PresentationVideoPath) { UseShellExecute = true });
 		}
 
 		[UsedImplicitly]
 		public void OnShowInFolder()
 		{
-			Process.Start(Path.GetDirectoryName(PresentationVideoPath) ?? string.Empty);
+			Process.Start(new ProcessStartInfo(Path.GetDirectoryName(PresentationVideoPath) ?? string.Empty) { UseShellExecute = true });
 		}
 
 		[UsedImplicitly]
