@@ -165,11 +165,12 @@ namespace UnityEngine
         }
 
         /// <summary>The desktop opener stand-in: prints the address and appends it to opened.txt in the
-        /// data folder.</summary>
+        /// data folder; a mapped host's address is also visited (MappedHosts.Visit).</summary>
         public static void OpenURL(string url)
         {
             Console.WriteLine("open: " + url);
             File.AppendAllText(Path.Combine(persistentDataPath, "opened.txt"), url + Environment.NewLine);
+            Networking.MappedHosts.Visit(url);
         }
     }
 

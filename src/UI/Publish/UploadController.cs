@@ -177,8 +177,11 @@ namespace TelneMex.UI.Publish
 			_isLoadersTextInit = false;
 		}
 
+		private static OAuth2.AuthorizationClient[] _clients;
+
 		private void Awake()
 		{
+			_clients = _clients ?? new OAuth2.AuthorizationClient[] { new VimeoContainer(), new WistiaController() };
 			var storage = Configuration.MainStorage;
 			storage.SubscriberManager.Subscribe<FileUploadStatus>(this);
 		}

@@ -229,9 +229,6 @@ namespace TelneMex.Views.PixabayVideo
 			}
 		}
 
-		[DllImport("urlmon.dll", CharSet = CharSet.Auto, SetLastError = true)]
-		private static extern Int32 URLDownloadToFile(Int32 pCaller, String szUrl, String szFileName, Int32 dwReserved, Int32 lpfnCb);
-
 		private void DownloadVideoNative(string url, string savePath, [CanBeNull] Action callback)
 		{
 			IFullScreenProgressbar progress = _progressWindow.GetComponent<IFullScreenProgressbar>();
@@ -255,8 +252,17 @@ namespace TelneMex.Views.PixabayVideo
 
 		private static bool DownloadUrl(string stringUrl, string filePath)
 		{
-			var settings = URLDownloadToFile(0, stringUrl, filePath, 0, 0);
-			return settings == 0;
+			var www = new WWW(stringUrl);
+			while (!www.isDone)
+			{
+				System.Threading.Thread.Sleep(10);
+			}
+			if (!string.IsNullOrEmpty(www.error))
+			{
+				return false;
+			}
+			File.WriteAllBytes(filePath, www.bytes);
+			return true;
 		}
 
 		private static IObservable<Unit> DownloadVideoAsync(string url, string savePath)
