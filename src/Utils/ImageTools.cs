@@ -26,8 +26,12 @@ namespace TelneMex.Utils
                         return;
                     }
 
+                    // A picture stored before stays the one cached instance its elements show (compared with ==).
                     var id = bytes.ComputeObjectId();
-                    container.Put(texture, id);
+                    if (!container.Contains<Texture2D>(id))
+                    {
+                        container.Put(texture, id);
+                    }
 
                     string thumbnailId = null;
                     if (makeThumbnail)

@@ -232,7 +232,7 @@ namespace UnityEngine.UI
             if (m_WholeNumbers) newValue = Mathf.Round(newValue);
             if (m_Value == newValue) return;
             m_Value = newValue;
-            if (sendCallback) onValueChanged?.Invoke(newValue);
+            if (sendCallback) onValueChanged.Invoke(newValue); // unchecked, as Unity's
         }
     }
 
