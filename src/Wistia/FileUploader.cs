@@ -27,6 +27,7 @@ namespace TelneMex.Wistia
         {
             _client.UploadProgressChanged += OnProgress;
             _client.UploadFileCompleted += OnCompleted;
+            _status.TotalBytes = (ulong)new System.IO.FileInfo(_status.FullPath).Length;
             var address = _status.UploadPath + "?access_token=" + Uri.EscapeDataString(_status.AccessTokenData.AccessToken);
             _client.UploadFileAsync(new Uri(address), _status.FullPath);
         }
@@ -46,8 +47,8 @@ namespace TelneMex.Wistia
                     return;
                 }
 
-                _status.UploadedBytes = (ulong)e.BytesSent;
-                _status.TotalBytes = (ulong)e.TotalBytesToSend;
+                // The total to send is not known (-1) on this runtime: the file's size stands for it.
+                _status.UploadedBytes = Math.Min((ulong)e.BytesSent, _status.TotalBytes);
                 Configuration.MainStorage.Put(_status, _key);
             });
         }
