@@ -155,8 +155,7 @@ namespace TelneMex.Tests
             Assert.Equal("Authorization", Bar.transform.Find("Overlay/Title").GetComponent<Text>().text);
             Headless.Until(() => Records().Length == 0 && !BarShown);
             Assert.Equal("Upload video", Bar.transform.Find("Overlay/Title").GetComponent<Text>().text);
-            var progress = Bar.transform.Find("Overlay/Progress").GetComponent<Text>().text.Split(" / ");
-            Assert.Equal(progress[1], progress[0]);
+            Assert.EndsWith(" / 700 KB", Bar.transform.Find("Overlay/Progress").GetComponent<Text>().text);
             Assert.Equal(video, File.ReadAllBytes(Stored(service, "clip").Single()));
             Assert.Empty(Alerts());
             Directory.Delete(Path.Combine(Hosting, service), true);
