@@ -6,7 +6,10 @@ using TelneMex.Presentations;
 using TelneMex.SlideElements;
 using TelneMex.SlideElements.Datas;
 using TelneMex.TextPanel;
-using TelneMex.UI.Alerts;
+using TelneMex.LorviVik.Models;
+using TelneMex.Pixabay;
+using StandIns;
+using System;
 using TelneMex.UI.MediaLibrary;
 using TelneMex.UI.Slides;
 using TelneMex.Utils;
@@ -61,11 +64,12 @@ namespace TelneMex.Tests
             return Cells().First(cell => cell.SearchName == Path.GetFileNameWithoutExtension(path).ToLower());
         }
 
-        private static void CloseAlert()
+        private static string CloseAlert()
         {
-            Headless.Until(() => Object.FindObjectOfType<AlertWindow>() != null);
-            Object.FindObjectOfType<AlertWindow>().OnFirstButtonClick();
-            Headless.Frames(1);
+            Headless.Until(() => UploadTests.Alerts().Any());
+            var alert = UploadTests.Alerts().Single();
+            UploadTests.Answer(alert.Split('|')[0]);
+            return alert;
         }
 
         [Fact]
@@ -88,7 +92,7 @@ namespace TelneMex.Tests
             File.WriteAllText(Path.Combine(Headless.DataFolder, "notes.png"), "no picture");
             StandaloneFileBrowser.Answers.Enqueue(Path.Combine(Headless.DataFolder, "notes.png"));
             At<MediaLibraryWindow>(Window.TrimEnd('/')).OnAddImage();
-            CloseAlert();
+            Assert.Equal("Error|Can't read the image notes.png", CloseAlert());
             Assert.Single(Cells());
             Assert.Single(Configuration.MainStorage.Query<ImageMetadata>());
 
@@ -149,7 +153,7 @@ namespace TelneMex.Tests
             File.WriteAllText(Path.Combine(Headless.DataFolder, "bad.png"), "no picture");
             StandaloneFileBrowser.Answers.Enqueue(Path.Combine(Headless.DataFolder, "bad.png"));
             Elements.AddWatermark();
-            CloseAlert();
+            Assert.StartsWith("Error|", CloseAlert());
             Assert.Equal(2560, watermark.Image.width);
         }
 
@@ -252,6 +256,61 @@ namespace TelneMex.Tests
             Assert.Equal(0.25f, ((WatermarkElementData) mark.Data).Opacity, 3);
             Assert.Equal(0.25f, mark.TheImage.color.a, 3);
             Assert.Equal(16, mark.Image.width);
+        }
+    
+
+        [Fact]
+        public void WebTabWithAgencyTestsTheKeySearchesSavesAndPlacesAPicture()
+        {
+            var catalogue = Path.Combine(Headless.DataFolder, "images-catalogue");
+            Directory.CreateDirectory(catalogue);
+            var dog = new Texture2D(700, 660).EncodeToPNG();
+            File.WriteAllBytes(Path.Combine(catalogue, "dog.png"), dog);
+            File.WriteAllText(Path.Combine(catalogue, "catalogue.json"), "[{\"file\":\"dog.png\",\"type\":\"photo\",\"tags\":\"dog\"}]");
+            using var server = new PixabayServer(catalogue, "key");
+            Environment.SetEnvironmentVariable("TELNEMEX_HOSTS", server.HostEntries);
+            Configuration.MainStorage.Remove<PixabayKey>();
+            Configuration.MainStorage.Put(new AuthData { HasAgency = true }, "paid");
+            try
+            {
+                var presentation = Open();
+                Elements.AddImage();
+                Headless.Frames(2);
+                var window = At<MediaLibraryWindow>(Window.TrimEnd('/'));
+                Assert.True(At<Toggle>(Window + "Tabs/WebLibraryToggle").isOn);
+                Assert.True(At<Transform>(Window + "WebPanel/WebLogin").gameObject.activeInHierarchy);
+                Assert.Empty(UploadTests.Alerts());
+
+                // The end of the key's edit presses Connect (FinishInput).
+                TextTests.Type(At<InputField>(Window + "WebPanel/WebLogin/ApiKeyField"), "wrong");
+                Assert.StartsWith("Error|[ERROR 400]", CloseAlert());
+                Assert.True(At<Transform>(Window + "WebPanel/WebLogin").gameObject.activeInHierarchy);
+                TextTests.Type(At<InputField>(Window + "WebPanel/WebLogin/ApiKeyField"), "key");
+                Headless.Until(() => At<Transform>(Window + "WebPanel/WebImageList").gameObject.activeInHierarchy);
+
+                window.OnSearchWebList();
+                Assert.Equal("Warning|Search field can't be empty", CloseAlert());
+                At<InputField>(Window + "WebPanel/WebImageList/SearchField").text = "dog";
+                window.OnSearchWebList();
+                Headless.Until(() => Configuration.PixabayStorage.Contains<Texture2D>("thumb-pixabay-1"));
+                var cell = At<Transform>(Window + "WebPanel/WebImageList/Content").GetComponentsInChildren<MediaLibraryWebElement>().Single();
+
+                var saved = Path.Combine(Headless.DataFolder, "saved-dog.png");
+                StandaloneFileBrowser.Answers.Enqueue(saved);
+                cell.SaveAs();
+                Headless.Until(() => File.Exists(saved) && File.ReadAllBytes(saved).Length == dog.Length);
+
+                cell.AddToSlide();
+                Headless.Until(() => Manager.AllElements.LastOrDefault() is ImageElement);
+                Assert.Equal(700, ((ImageElement) Manager.AllElements.Last()).Image.width);
+                Assert.True(presentation.Container.Contains<Texture2D>("pixabay-1"));
+                Assert.True(Configuration.PixabayStorage.Contains<Texture2D>("pixabay-1"));
+                Assert.False(window.gameObject.activeSelf);
+            }
+            finally
+            {
+                Configuration.MainStorage.Remove<AuthData>("paid");
+            }
         }
     }
 }

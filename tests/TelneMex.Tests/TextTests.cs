@@ -52,7 +52,7 @@ namespace TelneMex.Tests
             dropdown.value = dropdown.options.FindIndex(item => item.text == option);
         }
 
-        private static void Type(InputField field, string text)
+        internal static void Type(InputField field, string text)
         {
             field.ActivateInputField();
             field.text = text;
