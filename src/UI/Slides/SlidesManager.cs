@@ -107,6 +107,8 @@ namespace TelneMex.UI.Slides
             _collection = new SlideCollection(this);
             Presentation.Current.SetSlidesManager(this);
             HotKeysManager.OnDeletePressed += OnDeletePressed;
+            // The bulk toggle starts off, so a bulk status left from the last run goes.
+            BulkAction = false;
         }
 
         private void Start()
