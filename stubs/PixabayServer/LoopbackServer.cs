@@ -1,5 +1,5 @@
 // The stand-in servers' common part (stands in for an outside web host on this machine): an HttpListener
-// on 127.0.0.1 (a free port, or the one given) handing each request to a handler on a worker, with a log
+// on 127.0.0.1 (a free port, or the one given) handing each request to a handler on its own thread, with a log
 // of the requests and helpers to read queries, forms, multipart bodies and to answer.
 using System;
 using System.Collections.Generic;
@@ -9,6 +9,7 @@ using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using System.Text.Json;
+using System.Threading;
 using System.Threading.Tasks;
 
 namespace StandIns
@@ -59,7 +60,7 @@ namespace StandIns
                     return;
                 }
                 lock (_requests) _requests.Add(context.Request.HttpMethod + " " + context.Request.RawUrl);
-                _ = Task.Run(() =>
+                new Thread(() =>
                 {
                     try
                     {
@@ -70,7 +71,7 @@ namespace StandIns
                         Console.WriteLine("stand-in server: " + e.Message);
                         try { Reply(context, 500, "text/plain", Encoding.UTF8.GetBytes(e.Message)); } catch (Exception) { }
                     }
-                });
+                }) { IsBackground = true }.Start();
             }
         }
 

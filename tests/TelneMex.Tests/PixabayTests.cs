@@ -259,7 +259,8 @@ namespace TelneMex.Tests
         [Fact]
         public void VideoSearchShowsOneCellPerHitWithThumbnailAndSizes()
         {
-            Configuration.PixabayStorage.ClearAll();
+            Configuration.PixabayStorage.Remove<Texture2D>("thumb-video-48");
+            var before = Server.Requests.Length;
             Open(true, "pk");
             OpenWindow();
             SearchVideos("sea");
@@ -270,7 +271,7 @@ namespace TelneMex.Tests
             Headless.Until(() => image.texture != null && Configuration.PixabayStorage.Contains<Texture2D>("thumb-video-48"));
             Assert.Equal(200, image.texture.width);
             var cell = image.transform.parent.parent;
-            Assert.Contains("GET /video/still1_200x150.jpg", Server.Requests);
+            Assert.Contains("GET /video/still1_200x150.jpg", Server.Requests.Skip(before));
             Assert.Equal(new[] { "1280x720" }, cell.GetComponentsInChildren<Text>(true).Where(t => t.gameObject.name == "Label" && t.transform.parent.name != "OptionTemplate").Select(t => t.text));
 
             SearchVideos("wave");
