@@ -96,6 +96,7 @@ namespace TelneMex
                     return;
                 }
 
+                var previousDuration = _currentPresentationDuration;
                 UnityAction redo = () =>
                 {
                     UndoController.Singleton.SetEnabled(false);
@@ -113,7 +114,7 @@ namespace TelneMex
                     UndoController.Singleton.SetEnabled(false);
                     try
                     {
-                        ChangeDurationOn(_currentPresentationDuration);
+                        ChangeDurationOn(previousDuration);
                     }
                     finally
                     {

@@ -1,16 +1,20 @@
-// SKELETON
 using TelneMex.UI.Common.LoopScrollView;
 using TelneMex.UI.Slides;
 using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
 
 namespace TelneMex.UI.TimelineBar
 {
-    public class SlideBarViewCell : MonoBehaviour, ILoopScrollViewCell
+    public class SlideBarViewCell : MonoBehaviour, ILoopScrollViewCell, IPointerClickHandler
     {
         public interface ISlideBarCellListener
         {
             void DoClick(SlideBarViewCell sender);
         }
+
+        [SerializeField]
+        private Text _slideNumberLabel;
 
         public ISlideBarCellListener Listener { get; set; }
 
@@ -20,10 +24,18 @@ namespace TelneMex.UI.TimelineBar
 
         public int SlideNumber
         {
-            set => throw new System.NotImplementedException();
+            set { _slideNumberLabel.text = (value + 1).ToString(); }
         }
 
-        public void SetSize(float width) => throw new System.NotImplementedException();
+        public void SetSize(float width)
+        {
+            ((RectTransform) transform).SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, width);
+        }
+
+        public void OnPointerClick(PointerEventData eventData)
+        {
+            Listener?.DoClick(this);
+        }
 
         public Transform View => transform;
 

@@ -10,7 +10,7 @@ namespace TelneMex.UI.TimelineBar
         private const string _TIME_FORMAT = "{0:D2}:{1:D2}:{2,2:00}";
         private const string _TIME_FORMAT_WITH_FLOAT_SECONDS = "{0:D2}:{1:D2}:{2,5:00.00}";
 
-        private float _seconds;
+        private float _seconds = -1;
         private Text _text;
 
         private void Awake()
