@@ -4,7 +4,8 @@
 //                            or a Dropdown (index or option text); only active, interactable controls
 //   call PATH METHOD [ARGS]  a handler of a component on that object, as a button wired to it in the scene
 //                            would (inactive objects too); "click" clicks a Button; pointerdown, pointerup,
-//                            pointerclick, begindrag, drag, enddrag [X Y] send pointer events
+//                            pointerclick, begindrag, drag, enddrag [X Y] send pointer events; a handler's
+//                            two extra numbers X Y move the pointer first (Input.mousePosition)
 //   key KEY[+MODIFIERS]      a key press (modifiers ctrl, shift, alt, cmd)
 //   wait SECONDS             let frames run
 //   quit
@@ -242,6 +243,11 @@ namespace TelneMex.Player
             catch (FormatException)
             {
                 return false;
+            }
+            if (next + 2 == args.Count && !parameters.Any(p => typeof(BaseEventData).IsAssignableFrom(p.ParameterType)))
+            {
+                Pointer(args, next, out var used);
+                next += used;
             }
             return next == args.Count;
         }

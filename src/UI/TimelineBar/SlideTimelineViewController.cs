@@ -33,7 +33,10 @@ namespace TelneMex.UI.TimelineBar
         private void DidSlideChanged([NotNull] SlideEvent slideEvent)
         {
             if (ScrollRect.content.childCount == 0)
+            {
+                SetCellCount(SlidesManager.Instance.Collection.InstalledData.Length);
                 return;
+            }
 
             BeginUpdate();
 
