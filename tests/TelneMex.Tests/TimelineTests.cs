@@ -69,12 +69,12 @@ namespace TelneMex.Tests
         public void RowsShowInstalledSlidesAndTracksAtTheScale()
         {
             var presentation = TwoSlides();
-            var track = ImportTrack(presentation);
-            track.Offset = 5;
-
             var slides = Media.Find(Rows + "/SlideRow").GetComponentsInChildren<SlideBarViewCell>();
             Assert.Equal(new[] { "1", "2" }, slides.Select(cell => cell.GetComponentInChildren<Text>().text));
             Assert.Equal(new[] { 3000f, 9000f }, slides.Select(Width));
+
+            var track = ImportTrack(presentation);
+            track.Offset = 5;
             var bar = Media.Find(Rows).GetComponentInChildren<AudioBarViewCell>().transform.Find("Scroll/Viewport/Content/Bar");
             Assert.Equal((500f, track.Duration * 100), (((RectTransform) bar).anchoredPosition.x, Width(bar)));
             Assert.Equal(track.ObjectName, bar.Find("Name").GetComponent<Text>().text);
