@@ -292,8 +292,10 @@ namespace TelneMex.Tests
                 Assert.Equal("Warning|Search field can't be empty", CloseAlert());
                 At<InputField>(Window + "WebPanel/WebImageList/SearchField").text = "dog";
                 window.OnSearchWebList();
-                Headless.Until(() => Configuration.PixabayStorage.Contains<Texture2D>("thumb-pixabay-1"));
-                var cell = At<Transform>(Window + "WebPanel/WebImageList/Content").GetComponentsInChildren<MediaLibraryWebElement>().Single();
+                var content = At<Transform>(Window + "WebPanel/WebImageList/Content");
+                Headless.Until(() => content.GetComponentsInChildren<MediaLibraryWebElement>().Length == 1
+                                     && Configuration.PixabayStorage.Contains<Texture2D>("thumb-pixabay-1"));
+                var cell = content.GetComponentsInChildren<MediaLibraryWebElement>().Single();
 
                 var saved = Path.Combine(Headless.DataFolder, "saved-dog.png");
                 StandaloneFileBrowser.Answers.Enqueue(saved);
