@@ -3,7 +3,8 @@
 //   set PATH VALUE           an InputField's text (then the edit ends), a Toggle, a Slider, a Scrollbar
 //                            or a Dropdown (index or option text); only active, interactable controls
 //   call PATH METHOD [ARGS]  a handler of a component on that object, as a button wired to it in the scene
-//                            would (inactive objects too); "click" clicks a Button; pointerdown, pointerup,
+//                            would: on an active object, or through an active, interactable control
+//                            wired to it (then inactive objects too); "click" clicks a Button; pointerdown, pointerup,
 //                            pointerclick, begindrag, drag, enddrag [X Y] send pointer events; a handler's
 //                            two extra numbers X Y move the pointer first (Input.mousePosition); a list drop
 //                            argument is CELLPATH,FROM,TO
@@ -18,6 +19,7 @@ using System.Linq;
 using System.Reflection;
 using System.Text;
 using UnityEngine;
+using UnityEngine.Events;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using UnityEngine.UI.Extensions;
@@ -190,12 +192,38 @@ namespace TelneMex.Player
                 foreach (var candidate in candidates)
                 {
                     if (!TryBind(candidate.GetParameters(), args, out var values)) continue;
+                    CheckReachable(go, component, method);
                     var result = candidate.Invoke(component, values);
                     if (candidate.ReturnType != typeof(void)) Console.WriteLine("=> " + result);
                     return;
                 }
             }
             throw new MissingMethodException($"{go.name} has no handler {method} taking {args.Count} argument(s)");
+        }
+
+        /// <summary>
+        /// A handler that a control of the scene is wired to is reached as that control reaches it: only
+        /// while the control is active and interactable. Other handlers are reached on active objects.
+        /// </summary>
+        private static void CheckReachable(GameObject go, Component component, string method)
+        {
+            var wiredFrom = Engine.RootObjects.SelectMany(root => root.GetComponentsInChildren<Selectable>(true))
+                .Where(control => Events(control).Any(e => e.HasPersistentCall(component, method))).ToList();
+            bool reachable = wiredFrom.Count > 0
+                ? wiredFrom.Any(control => control.gameObject.activeInHierarchy && control.IsInteractable())
+                : go.activeInHierarchy;
+            if (!reachable) throw new InvalidOperationException($"no active control reaches {go.name} {method}");
+        }
+
+        private static IEnumerable<UnityEventBase> Events(Selectable control)
+        {
+            for (var type = control.GetType(); type != typeof(Selectable); type = type.BaseType)
+            {
+                foreach (var field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    if (field.GetValue(control) is UnityEventBase e) yield return e;
+                }
+            }
         }
 
         private PointerEventData Pointer(List<string> args, int at, out int used)

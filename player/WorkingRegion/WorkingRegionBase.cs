@@ -60,6 +60,7 @@ namespace TelneMex.Player
             camera.targetTexture = new RenderTexture(1280, 720, 24);
             Add<ThumbnailRenderer>("ThumbnailRenderer", root).Set("_camera", camera);
             Add<HotKeysManager>("HotKeysManager", root);
+            Add<ConfigurationCleaner>("ConfigurationCleaner", root);
             Add<EventSystem>("EventSystem", root);
             var save = Add<Button>("SaveButton", root);
             save.onClick.Wire(save.gameObject.AddComponent<VideoTrackSavingTestController>(), "OnClick");

@@ -40,6 +40,10 @@ namespace UnityEngine.Events
 
         public int GetPersistentEventCount() => m_PersistentCalls.Count;
 
+        /// <summary>Whether the scene wired this event to that method of that object.</summary>
+        public bool HasPersistentCall(Object target, string methodName) =>
+            m_PersistentCalls.Any(call => call.target == target && call.methodName == methodName);
+
         protected void Add(Delegate listener) => _listeners.Add(listener);
 
         protected void Remove(Delegate listener) => _listeners.Remove(listener);

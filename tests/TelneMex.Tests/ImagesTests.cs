@@ -1,7 +1,9 @@
 using System.IO;
 using System.Linq;
+using System.Collections.Generic;
 using SFB;
 using TelneMex.Core.Data;
+using TelneMex.Player;
 using TelneMex.Presentations;
 using TelneMex.SlideElements;
 using TelneMex.SlideElements.Datas;
@@ -229,6 +231,10 @@ namespace TelneMex.Tests
             Assert.False(web.interactable);
             Assert.False(At<Transform>(Window + "WebPanel").gameObject.activeSelf);
             Assert.True(At<Transform>(Local.TrimEnd('/')).gameObject.activeInHierarchy);
+            var window = At<MediaLibraryWindow>(Window.TrimEnd('/')).gameObject;
+            Assert.Throws<InvalidOperationException>(() => new Commands().Call(window, "OnWebLibraryToggle", new List<string> { "true" }));
+            Assert.Throws<InvalidOperationException>(() => new Commands().Call(window, "OnWebLibrarySettingsButtonClick", new List<string>()));
+            Assert.False(At<Transform>(Window + "WebPanel").gameObject.activeSelf);
         }
 
         [Fact]

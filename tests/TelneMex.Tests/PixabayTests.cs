@@ -108,6 +108,9 @@ namespace TelneMex.Tests
             Assert.Equal(new[] { "Warning|You can't use Pixabay without Agency product on account" }, Alerts());
             Assert.False(View<PixabaySearchVideoWindow>().activeInHierarchy);
             Assert.Empty(_root.GetComponentsInChildren<PixabayManager>());
+            var window = View<PixabaySearchVideoWindow>();
+            Assert.Throws<InvalidOperationException>(() => new Commands().Call(window, "ShowWindow", new List<string>()));
+            Assert.False(window.activeInHierarchy);
             Answer("Warning");
 
             Configuration.MainStorage.Put(new AuthData { HasAgency = true }, "paid");
