@@ -29,10 +29,5 @@ namespace TelneMex.UI.MediaLibrary
             base.HideWindow();
             _mediaLibraryWindow.HideMediaLibrary();
         }
-
-        public override void OnEscKeyCode()
-        {
-            HideWindow();
-        }
     }
 }
