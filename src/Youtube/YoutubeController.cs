@@ -16,7 +16,7 @@ namespace TelneMex.Youtube
     /// Signs in with Google through the local callback listener and uploads a video to YouTube
     /// (resumable upload: the metadata is POSTed, then the bytes are PUT to the returned Location).
     /// </summary>
-    public class YoutubeController : AuthorizationClient
+    public class YoutubeController : CodeGrantClient
     {
         private const string _CLIENT_ID = "YOUR_YOUTUBE_CLIENT_ID";
         private const string _CLIENT_SECRET = "YOUR_YOUTUBE_CLIENT_SECRET";
@@ -64,6 +64,8 @@ namespace TelneMex.Youtube
             }
         }
 
+        protected override string AuthorizePath => _AUTHORIZE_PATH;
+
         private void SignIn()
         {
             CreateState();
@@ -76,11 +78,6 @@ namespace TelneMex.Youtube
             {
                 SignIn();
             }
-        }
-
-        protected override string GetAuthorizationEndpoint(IEnumerable<string> scope)
-        {
-            return BuildUrl(_AUTHORIZE_PATH, GetQueryString(GetQueryStringsParams(scope)));
         }
 
         protected override void OnAccessCodeResived(string code)
@@ -97,17 +94,6 @@ namespace TelneMex.Youtube
         protected override void OnGetAccessCodeFailed(string message)
         {
             Utils.TaskUtil.RunInMainThread(() => Fail(message));
-        }
-
-        protected override UnityWebRequest CreateExchangeAccessCodeRequest(string url, string code)
-        {
-            var form = new WWWForm();
-            form.AddField("grant_type", "authorization_code");
-            form.AddField("code", code);
-            form.AddField("redirect_uri", CallbackUrl);
-            form.AddField("client_id", ClientId);
-            form.AddField("client_secret", ClientSecret);
-            return UnityWebRequest.Post(url, form);
         }
 
         protected override void AccesDataWasRecived(AccessTokenResponse accessTokenData)
