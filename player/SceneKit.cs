@@ -5,6 +5,7 @@ using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.Events;
+using UnityEngine.UI;
 
 namespace TelneMex.Player
 {
@@ -22,6 +23,14 @@ namespace TelneMex.Player
         /// <summary>A new object holding the component.</summary>
         public static T Add<T>(string name, Transform parent = null, bool active = true) where T : Component =>
             Node(name, parent, active).AddComponent<T>();
+
+        /// <summary>Puts a NegativeNumberBlocker on a count or size field; called after its other persistent calls are wired,
+        /// so that they hear the mended value last.</summary>
+        public static InputField NonNegative(this InputField field)
+        {
+            field.onValueChanged.Wire(field.gameObject.AddComponent<NegativeNumberBlocker>(), nameof(NegativeNumberBlocker.OnValueChanged));
+            return field;
+        }
 
         /// <summary>Sets a field or property as the inspector would (any access level, inherited too).</summary>
         public static T Set<T>(this T target, string member, object value)

@@ -71,7 +71,7 @@ namespace TelneMex.Player
             width.onValueChanged.Wire(view, nameof(PublishResolutionView.OnWidthValueChanged));
             var height = Field("Height", window, view, nameof(PublishResolutionView.OnEndInputSize));
             height.onValueChanged.Wire(view, nameof(PublishResolutionView.OnHeightValueChanged));
-            view.Set("_resolutionPresetSelector", presets).Set("_widthInputField", width).Set("_heightInputField", height);
+            view.Set("_resolutionPresetSelector", presets).Set("_widthInputField", width.NonNegative()).Set("_heightInputField", height.NonNegative());
             Add<Button>("Next", window).onClick.Wire(view, nameof(PublishResolutionView.OnNextClick));
             Add<Button>("Close", window).onClick.Wire(view, nameof(PublishResolutionView.OnCloseClick));
             return view;

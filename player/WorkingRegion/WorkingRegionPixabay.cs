@@ -48,8 +48,8 @@ namespace TelneMex.Player
                 .Set("_videoTypeDropdown", Add<Dropdown>("VideoType", filter.transform))
                 .Set("_categoryDropdown", Add<Dropdown>("Category", filter.transform))
                 .Set("_orderDropdown", Add<Dropdown>("Order", filter.transform))
-                .Set("_minWidthField", Add<InputField>("MinWidth", filter.transform))
-                .Set("_minHeightField", Add<InputField>("MinHeight", filter.transform))
+                .Set("_minWidthField", Add<InputField>("MinWidth", filter.transform).NonNegative())
+                .Set("_minHeightField", Add<InputField>("MinHeight", filter.transform).NonNegative())
                 .Set("_editorsChoiceToggle", Add<Toggle>("EditorsChoice", filter.transform))
                 .Set("_safeSearchToggle", Add<Toggle>("SafeSearch", filter.transform));
             Add<Button>("BackButton", filter.transform).onClick.Wire(filter, nameof(PixabaySearchVideoFilterView.GoBack));

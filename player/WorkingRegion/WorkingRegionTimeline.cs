@@ -81,8 +81,8 @@ namespace TelneMex.Player
             var window = Add<ChangeDurationWindow>("ChangeDurationWindow", parent);
             Add<Button>("ChangeDuration", parent).onClick.Wire(window, nameof(ChangeDurationWindow.Open));
             var mask = Node("BlockingMask", window.transform, false).transform;
-            window.Set("_blockingMask", mask.gameObject).Set("_hourField", Add<InputField>("Hours", mask))
-                .Set("_minuteField", Add<InputField>("Minutes", mask)).Set("_secondField", Add<InputField>("Seconds", mask))
+            window.Set("_blockingMask", mask.gameObject).Set("_hourField", Add<InputField>("Hours", mask).NonNegative())
+                .Set("_minuteField", Add<InputField>("Minutes", mask).NonNegative()).Set("_secondField", Add<InputField>("Seconds", mask).NonNegative())
                 .Set("_minDurationLabel", Add<Text>("MinDuration", mask));
             Add<Button>("Apply", mask).onClick.Wire(window, nameof(ChangeDurationWindow.Apply));
             Add<Button>("Close", mask).onClick.Wire(window, nameof(ChangeDurationWindow.Close));

@@ -23,20 +23,13 @@ namespace TelneMex.Tests
         }
 
         [Fact]
-        public void TypedSetReachesNegativeNumberBlocker()
+        public void DurationFieldDropsAMinusSign()
         {
-            Headless.Reset();
-            var go = new GameObject("Field");
-            var field = go.AddComponent<InputField>();
-            var blocker = go.AddComponent<NegativeNumberBlocker>();
-            field.onValueChanged.AddPersistentListener(blocker, nameof(NegativeNumberBlocker.OnValueChanged));
-
-            Commands.Set(Commands.Find("Field", true), "-12");
-            Assert.Equal("12", field.text);
-            Commands.Set(go, "7");
-            Assert.Equal("7", field.text);
-            Commands.Set(go, "");
-            Assert.Equal("", field.text);
+            SlideEditorTests.OpenNew();
+            Media.Call("Canvas/Timeline/ChangeDuration", "click");
+            const string minutes = "Canvas/Timeline/ChangeDurationWindow/BlockingMask/Minutes";
+            Commands.Set(Media.Find(minutes), "-5");
+            Assert.Equal("5", Media.Find(minutes).GetComponent<InputField>().text);
         }
 
         [Fact]
