@@ -29,7 +29,7 @@ namespace TelneMex.Player
             var ruler = Stretched("Ruler", timeline, 30).gameObject.AddComponent<TimelineScaleRenderer>();
             var label = Add<Text>("TimeLabel", prefabs);
             label.gameObject.AddComponent<TimelineTimeLabel>();
-            ruler.Set("_lineRenderer", Add<UILineRenderer>("Ticks", ruler.transform)).Set("_labelsRoot", Node("Labels", ruler.transform).transform)
+            ruler.Set("_lineRenderer", Add<UILineRenderer>("Ticks", ruler.transform)).Set("_labelsRoot", Stretched("Labels", ruler.transform, 30))
                 .Set("_timeLabelPrefab", label.gameObject).Set("_poolRoot", Node("Pool", ruler.transform, false).transform)
                 .Set("_rootCanvas", root.GetComponent<Canvas>());
             ((UnityEngine.Events.UnityEventBase) ruler.Get("_clickEvent")).Wire(player, "set_" + nameof(PreviewPlayer.CurrentTime));
@@ -48,6 +48,8 @@ namespace TelneMex.Player
             var slideScroll = Scroll<LoopVerticalScrollRect>(slideRow.transform);
             slideScroll.vertical = false;
             slideScroll.content = Rect("Content", slideScroll.viewport, Vector2.zero, Vector2.up, new Vector2(_WIDTH, 0));
+            slideScroll.content.gameObject.AddComponent<HorizontalLayoutGroup>();
+            slideScroll.content.gameObject.AddComponent<ContentSizeFitter>().horizontalFit = ContentSizeFitter.FitMode.PreferredSize;
             var slideBar = Add<SlideBarViewCell>("SlideBar", prefabs);
             Add<SlideDragHolder>("SlideDragHolder", slideBar.transform);
             Add<SlideSizeHolder>("SlideSizeHolder", slideBar.transform);

@@ -2,7 +2,8 @@
 // LoopScrollPrefabSource), headless: instead of keeping only the visible cells, it keeps a cell for every
 // index 0..totalCount-1 under content, in index order. RefillCells returns every cell and provides them
 // anew (prefabSource.GetObject, then dataSource.ProvideData); RefreshCells and a scroll first add or drop
-// cells at the end to match totalCount, RefreshCells then provides the data of every cell again.
+// cells at the end to match totalCount, RefreshCells then provides the data of every cell again. After each
+// change of the cells the content's HorizontalLayoutGroup lays them out at once (Unity does it at the frame's end).
 using System;
 using UnityEngine.EventSystems;
 
@@ -101,6 +102,7 @@ namespace UnityEngine.UI
         {
             FillCells();
             for (int i = 0; i < _itemTypeEnd - _itemTypeStart; i++) dataSource.ProvideData(content.GetChild(i), _itemTypeStart + i);
+            LayOut();
         }
 
         /// <summary>Scrolls so that the cell of <paramref name="index"/> is in view (at once, whatever the speed).</summary>
@@ -112,7 +114,7 @@ namespace UnityEngine.UI
             else horizontalNormalizedPosition = p;
         }
 
-        /// <summary>No layout engine: nothing to rebuild.</summary>
+        /// <summary>The layout follows each change of the cells at once: nothing to rebuild.</summary>
         public void EnsureLayoutHasRebuilt() { }
 
         public void UpdateBoundsDirty(bool updateItems)
@@ -134,7 +136,10 @@ namespace UnityEngine.UI
             while (_itemTypeStart > 0) NewItemAtStart();
             while (_itemTypeEnd < count) NewItemAtEnd();
             while (_itemTypeEnd > count) DeleteItemAtEnd();
+            LayOut();
         }
+
+        private void LayOut() => content.GetComponent<HorizontalLayoutGroup>()?.SetLayoutHorizontal();
 
         protected float NewItemAtStart()
         {

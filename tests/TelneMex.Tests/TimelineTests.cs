@@ -100,6 +100,18 @@ namespace TelneMex.Tests
         }
 
         [Fact]
+        public void SlideBarsLieAlongTimeAndScrollWithTheRuler()
+        {
+            TwoSlides();
+            Set(T + "/HorizontalScrollbar", "0.25");
+            var bars = Media.Find(Rows + "/SlideRow").GetComponentsInChildren<SlideBarViewCell>();
+            var corners = new Vector3[4];
+            ((RectTransform) bars[1].transform).GetWorldCorners(corners);
+            var label = Media.Find(T + "/Ruler/Labels").GetComponentsInChildren<Text>().First(text => text.text == "00:00:30");
+            Assert.Equal((label.transform.position.x, 12000f), (corners[0].x, Width(bars[0].transform.parent)));
+        }
+
+        [Fact]
         public void RulerStepFollowsTheZoomRedrawsOnLengthAndClickMovesThePlayhead()
         {
             var presentation = SlideEditorTests.OpenNew();

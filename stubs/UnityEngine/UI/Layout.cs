@@ -1,5 +1,6 @@
-// Stand-in for Unity's UI layout pieces (UnityEngine.UI LayoutElement, GridLayoutGroup, LayoutUtility and
-// UnityEngine.RectOffset), headless: there is no layout engine, the components only hold their values.
+// Stand-in for Unity's UI layout pieces (UnityEngine.UI LayoutElement, GridLayoutGroup, HorizontalLayoutGroup,
+// ContentSizeFitter, LayoutUtility and UnityEngine.RectOffset), headless: there is no layout engine, the
+// components only hold their values; a HorizontalLayoutGroup lays out its row when the LoopScrollRect stand-in asks.
 using System;
 using UnityEngine.EventSystems;
 
@@ -45,6 +46,40 @@ namespace UnityEngine.UI
         public Vector2 spacing;
         public Constraint constraint;
         public int constraintCount = 2;
+    }
+
+    public class HorizontalLayoutGroup : UIBehaviour
+    {
+        /// <summary>Places the active children one after another from the left edge, each at its own width (the
+        /// group does not control their size), and fits the width to them under a preferred-size ContentSizeFitter.</summary>
+        internal void SetLayoutHorizontal()
+        {
+            float x = 0;
+            foreach (RectTransform child in transform)
+            {
+                if (!child.gameObject.activeSelf) continue;
+                float width = child.rect.width;
+                child.anchorMin = new Vector2(0, child.anchorMin.y);
+                child.anchorMax = new Vector2(0, child.anchorMax.y);
+                child.sizeDelta = new Vector2(width, child.sizeDelta.y);
+                child.anchoredPosition = new Vector2(x + width * child.pivot.x, child.anchoredPosition.y);
+                x += width;
+            }
+            var fitter = GetComponent<ContentSizeFitter>();
+            if (fitter != null && fitter.horizontalFit == ContentSizeFitter.FitMode.PreferredSize)
+                ((RectTransform)transform).SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, x);
+        }
+    }
+
+    public class ContentSizeFitter : UIBehaviour
+    {
+        public enum FitMode
+        {
+            Unconstrained,
+            PreferredSize = 2
+        }
+
+        public FitMode horizontalFit;
     }
 
     public static class LayoutUtility
