@@ -112,6 +112,16 @@ namespace TelneMex.Tests
         }
 
         [Fact]
+        public void ANewLengthResizesTheScrollbarAndTheRows()
+        {
+            var presentation = TwoSlides();
+            presentation.PresentationLength = 160;
+            var bars = Media.Find(Rows + "/SlideRow").GetComponentsInChildren<SlideBarViewCell>();
+            Assert.Equal(1600f / 16000, Media.Find(T + "/HorizontalScrollbar").GetComponent<Scrollbar>().size, 4);
+            Assert.Equal(16000f, Width(bars[1].transform.parent));
+        }
+
+        [Fact]
         public void RulerStepFollowsTheZoomRedrawsOnLengthAndClickMovesThePlayhead()
         {
             var presentation = SlideEditorTests.OpenNew();

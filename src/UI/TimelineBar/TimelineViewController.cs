@@ -33,10 +33,12 @@ namespace TelneMex.UI.TimelineBar
         {
             _horizontalScrollbar.value = 0.0f;
             base.OnEnable();
+            Presentation.Current.OnPresentationLengthWasChanged += DidChangePresentationLength;
         }
 
         protected override void OnDisable()
         {
+            Presentation.Current.OnPresentationLengthWasChanged -= DidChangePresentationLength;
             base.OnDisable();
 
             _trackTextureList.Clear();
@@ -94,6 +96,12 @@ namespace TelneMex.UI.TimelineBar
             float barContentWidth = Presentation.Current.PresentationLength * scale;
             _horizontalScrollbar.size = barWidth / barContentWidth;
 
+            RefreshCells();
+        }
+
+        private void DidChangePresentationLength(float length)
+        {
+            _horizontalScrollbar.size = ScrollRect.viewport.rect.width / (length * _scale);
             RefreshCells();
         }
 
