@@ -149,6 +149,20 @@ namespace TelneMex.Tests
         }
 
         [Fact]
+        public void DuplicateUndoneAndRedoneKeepsTheCopysElements()
+        {
+            OpenNew();
+            AddImage();
+            ((ClassicSlideListViewCell) Cells()[0]).OnCallDuplication();
+            var copy = Manager.Collection.GetSlideController(Ids()[1]).ElementList.Single();
+            Undo();
+            UndoController.Singleton.Redo();
+            var redone = Assert.Single(Manager.Collection.GetSlideController(Ids()[1]).ElementList);
+            Assert.Equal(copy.Data.UniqueIdentifier, redone.Data.UniqueIdentifier);
+            Assert.Equal(1280, redone.TransformData.Width);
+        }
+
+        [Fact]
         public void BackgroundFollowsTheTemplateType()
         {
             var presentation = OpenNew();

@@ -133,6 +133,7 @@ namespace TelneMex.UI.Slides
         public void Remove(string uniqueIdentifier)
         {
             var slide = GetSlideController(uniqueIdentifier);
+            slide.Data.ElementJson = slide.ToJson();
             foreach (var element in slide.ElementList)
                 _owner.RemoveElementFromListOfAllElements(element);
             if (_owner.SelectedObject != null && slide.ElementList.Contains(_owner.SelectedObject as BaseSlideElementController))

@@ -185,11 +185,7 @@ namespace TelneMex.UI.Slides
                 .SetTitle(Constants.TITLE_DELETE_SLIDE_CELL)
                 .SetText(Constants.MESSAGE_DELETE_SLIDE_CELL)
                 .SetFirstButtonCallback(() => UndoController.Singleton.ExecuteAction(
-                    () =>
-                    {
-                        data.ElementJson = _collection.GetSlideController(data.Id).ToJson();
-                        _collection.Remove(data.Id);
-                    },
+                    () => _collection.Remove(data.Id),
                     () => _collection.Insert(data)))
                 .Display();
         }
