@@ -17,10 +17,9 @@ namespace TelneMex.EditingFrame
         public readonly UnityEvent<float> RotateEvent = new UnityEvent<float>();
         public readonly UnityEvent<Vector2, Vector2, Vector2, Vector3> ResizeEvent = new UnityEvent<Vector2, Vector2, Vector2, Vector3>();
 
-        private TransformData _transformData;
         private TransformData _transformBeforeChange;
 
-        public TransformData TransformData => _transformData ?? (_transformData = new TransformData((RectTransform) transform));
+        public TransformData TransformData => new TransformData((RectTransform) transform);
 
         public virtual void OnSelectElement(PointerEventData eventData)
         {
@@ -44,7 +43,6 @@ namespace TelneMex.EditingFrame
         public virtual void OnDrag(PointerEventData eventData)
         {
             transform.localPosition += (Vector3) eventData.delta;
-            _transformData = new TransformData((RectTransform) transform);
             MoveToEvent.Invoke(transform.localPosition);
             SyncTransformationFrame();
         }
@@ -67,7 +65,6 @@ namespace TelneMex.EditingFrame
         /// </summary>
         public virtual void ApplyData(TransformData data)
         {
-            _transformData = new TransformData(data);
             var rectTransform = (RectTransform) transform;
             rectTransform.anchorMin = data.MinAnchor;
             rectTransform.anchorMax = data.MaxAnchor;

@@ -16,6 +16,7 @@ using TelneMex.UI.MediaLibrary;
 using TelneMex.UI.Slides;
 using TelneMex.Utils;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 using ImageMetadata = TelneMex.UI.MediaLibrary.MediaLibraryLocalImagesManager.ImageMetadata;
@@ -218,6 +219,30 @@ namespace TelneMex.Tests
             At<ElementsPanel>("ElementsPanel").AddText();
             Assert.False(settings.gameObject.activeSelf);
             Assert.True(At<Transform>("ElementsPanel/TextSettings").gameObject.activeSelf);
+        }
+
+        [Fact]
+        public void AllWatermarksSavesTheOthersWhereTheyStand()
+        {
+            var presentation = Open();
+            var path = Png("mark", 20, 20, Color.green);
+            var first = AddWatermark(path);
+            Object.FindObjectOfType<EditListViewController>().AddSlideWithTemplate();
+            Manager.SetSelectedSlideIdentifier(Manager.Collection.OrderedData.Last().Id);
+            AddWatermark(path);
+            Manager.SetSelectedSlideIdentifier(Manager.Collection.OrderedData.First().Id);
+            var drag = new PointerEventData(EventSystem.current) { delta = new Vector2(100, 50) };
+            first.OnPointerClick(drag);
+            At<Toggle>("ElementsPanel/WatermarkSettings/AllWatermarksToggle").isOn = true;
+            first.OnBeginDrag(drag);
+            first.OnDrag(drag);
+            first.OnEndDrag(drag);
+            presentation.Save(false);
+
+            SlideEditorTests.Open(new Presentation(presentation.Id));
+            var second = Manager.Collection.AllSlideControllers.Last().Watermark.transform.localPosition;
+            Assert.Equal(100, second.x, 3);
+            Assert.Equal(50, second.y, 3);
         }
 
         [Fact]
