@@ -169,6 +169,23 @@ namespace TelneMex.Tests
         }
 
         [Fact]
+        public void SelectingATextKeepsItsListMarkers()
+        {
+            Open();
+            var text = AddText();
+            // One line without its marker, two with it: taking the marker off changes the height.
+            Manager.OnEndEditText(text.Data.UniqueIdentifier, "Alpha and Beta");
+            At<Toggle>(Settings + "Markers/Points").isOn = true;
+            Object.FindObjectOfType<EditListViewController>().AddSlideWithTemplate();
+            Manager.SetSelectedSlideIdentifier(Manager.Collection.OrderedData.Last().Id);
+            AddText();
+            At<Toggle>(Settings + "Markers/Numbers").isOn = true;
+            Manager.SetSelectedSlideIdentifier(Manager.Collection.OrderedData.First().Id);
+            text.OnPointerClick(new PointerEventData(EventSystem.current));
+            Assert.Equal("• Alpha and Beta", Data(text).Text);
+        }
+
+        [Fact]
         public void BulkFormatReachesEverySlideInOneUndoGroup()
         {
             Open();

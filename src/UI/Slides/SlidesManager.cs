@@ -75,13 +75,13 @@ namespace TelneMex.UI.Slides
             {
                 var previous = _selectedObject;
                 _selectedObject = value;
+                OnObjectSelectedRepeatedlyEvent?.Invoke(value);
                 if (previous != value)
                 {
                     if (previous != null)
                         previous.OnLostFocus();
                     OnObjectSelectedEvent?.Invoke(value);
                 }
-                OnObjectSelectedRepeatedlyEvent?.Invoke(value);
             }
         }
 
