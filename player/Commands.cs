@@ -5,9 +5,9 @@
 //   call PATH METHOD [ARGS]  a handler of a component on that object, as a button wired to it in the scene
 //                            would: on an active object, or through an active, interactable control
 //                            wired to it (then inactive objects too); "click" clicks a Button; pointerdown, pointerup,
-//                            pointerclick, begindrag, drag, enddrag [X Y] send pointer events; a handler's
-//                            two extra numbers X Y move the pointer first (Input.mousePosition); a list drop
-//                            argument is CELLPATH,FROM,TO
+//                            pointerclick, begindrag, drag, enddrag [X Y] send pointer events to the active object
+//                            on the path; a handler's two extra numbers X Y move the pointer first
+//                            (Input.mousePosition); a list drop argument is CELLPATH,FROM,TO
 //   key KEY[+MODIFIERS]      a key press (modifiers ctrl, shift, alt, cmd)
 //   wait SECONDS             let frames run
 //   quit
@@ -57,7 +57,7 @@ namespace TelneMex.Player
                         Set(Find(args[1], true), args.Count > 2 ? args[2] : "");
                         break;
                     case "call":
-                        Call(Find(args[1], false), args[2], args.Skip(3).ToList());
+                        Call(Find(args[1], PointerEvents.ContainsKey(args[2])), args[2], args.Skip(3).ToList());
                         break;
                     default:
                         Console.WriteLine("unknown command: " + args[0]);

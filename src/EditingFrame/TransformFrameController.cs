@@ -129,6 +129,7 @@ namespace TelneMex.EditingFrame
                 return;
 
             _controls.transform.localRotation = _selectedObjectRect.localRotation;
+            _lastNormalPosition = TransformFrameControls.GetUvRect(_selectedObjectRect, (RectTransform) _selectedObjectRect.parent).center - new Vector2(0.5f, 0.5f);
             _controls.UvRect = TransformFrameControls.GetUvRect(_selectedObjectRect, _selectedObjectRect.parent.GetComponent<RectTransform>());
         }
 

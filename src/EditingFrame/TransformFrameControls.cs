@@ -7,7 +7,8 @@ namespace TelneMex.EditingFrame
 {
     /// <summary>
     /// The selection frame: it covers the selected element (a rectangle in its parent's 0..1 space) and
-    /// its handles resize and rotate it, each change reported through OnUpdateMask.
+    /// its handles resize and rotate it, each change reported through OnUpdateMask. Setting UvRect only
+    /// places the frame.
     /// </summary>
     public class TransformFrameControls : MonoBehaviour
     {
@@ -36,8 +37,12 @@ namespace TelneMex.EditingFrame
                 rectTransform.anchorMax = value.max;
                 rectTransform.sizeDelta = Vector2.zero;
                 rectTransform.anchoredPosition = Vector2.zero;
-                OnUpdateMask.Invoke(value.width, value.height, value.center - new Vector2(0.5f, 0.5f), transform.localRotation);
             }
+        }
+
+        private void ReportChange()
+        {
+            OnUpdateMask.Invoke(_uvRect.width, _uvRect.height, _uvRect.center - new Vector2(0.5f, 0.5f), transform.localRotation);
         }
 
         public void ResetFrame()
@@ -62,6 +67,7 @@ namespace TelneMex.EditingFrame
                 newSize.y = newSize.x * size.y / size.x;
             newSize = new Vector2(Mathf.Max(newSize.x, TransformFrameController.MIN_EDGE_SIZE), Mathf.Max(newSize.y, TransformFrameController.MIN_EDGE_SIZE));
             UvRect = new Rect(_uvRect.center - newSize / parentSize / 2f, newSize / parentSize);
+            ReportChange();
         }
 
         private void Rotate(PointerEventData eventData)
@@ -71,7 +77,7 @@ namespace TelneMex.EditingFrame
             var to = eventData.position - center;
             var angle = (float) (Math.Atan2(to.y, to.x) - Math.Atan2(from.y, from.x)) * Mathf.Rad2Deg;
             transform.localEulerAngles = new Vector3(0f, 0f, transform.localEulerAngles.z + angle);
-            UvRect = _uvRect;
+            ReportChange();
         }
 
         /// <summary>

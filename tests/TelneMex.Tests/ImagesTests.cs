@@ -246,6 +246,31 @@ namespace TelneMex.Tests
         }
 
         [Fact]
+        public void SelectingAnotherPicturesWatermarkLeavesTheOthersAsTheyStand()
+        {
+            Open();
+            var first = AddWatermark(Png("red", 80, 60, Color.red));
+            Object.FindObjectOfType<EditListViewController>().AddSlideWithTemplate();
+            Manager.SetSelectedSlideIdentifier(Manager.Collection.OrderedData.Last().Id);
+            var second = AddWatermark(Png("blue", 40, 80, Color.blue));
+            second.ApplyData(new EditingFrame.TransformData(second.TransformData) { RectPosition = new Vector2(-20, -10) });
+            second.OnPointerClick(new PointerEventData(EventSystem.current));
+            var before = first.TransformData;
+            Manager.SetSelectedSlideIdentifier(Manager.Collection.OrderedData.First().Id);
+            first.OnPointerClick(new PointerEventData(EventSystem.current));
+            At<Toggle>("ElementsPanel/WatermarkSettings/AllWatermarksToggle").isOn = true;
+            Manager.SetSelectedSlideIdentifier(Manager.Collection.OrderedData.Last().Id);
+            new Commands().Run("call Canvas/SlideArea/Watermarks/WatermarkLayer/Watermark pointerclick", 0);
+            Headless.Frames(2);
+            Assert.Same(second, Manager.SelectedObject);
+            Assert.Equal(before.Width, first.TransformData.Width, 3);
+            Assert.Equal(before.Height, first.TransformData.Height, 3);
+            Assert.Equal(before.RectPosition, first.TransformData.RectPosition);
+            Assert.Equal(-20, second.TransformData.RectPosition.x, 3);
+            Assert.Equal(-10, second.TransformData.RectPosition.y, 3);
+        }
+
+        [Fact]
         public void WebTabIsOffAndLockedWithoutAgency()
         {
             Open();
