@@ -129,8 +129,9 @@ namespace TelneMex.EditingFrame
                 return;
 
             _controls.transform.localRotation = _selectedObjectRect.localRotation;
-            _lastNormalPosition = TransformFrameControls.GetUvRect(_selectedObjectRect, (RectTransform) _selectedObjectRect.parent).center - new Vector2(0.5f, 0.5f);
-            _controls.UvRect = TransformFrameControls.GetUvRect(_selectedObjectRect, _selectedObjectRect.parent.GetComponent<RectTransform>());
+            var uvRect = TransformFrameControls.GetUvRect(_selectedObjectRect, _selectedObjectRect.parent.GetComponent<RectTransform>());
+            _lastNormalPosition = uvRect.center - new Vector2(0.5f, 0.5f);
+            _controls.UvRect = uvRect;
         }
 
         private void OnSlideElementSelected(SelectableObject elementController)
