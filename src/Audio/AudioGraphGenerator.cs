@@ -126,7 +126,7 @@ namespace TelneMex.Audio
                     graphStatus.NumOfRead++;
 
                     if (graphStatus.PerColumn != graphStatus.NumOfRead
-                        && (index != samplesRead || graphStatus.Remaind != 0))
+                        && (index + channelCount != samplesRead || graphStatus.Remaind != 0))
                     {
                         continue;
                     }
@@ -187,7 +187,7 @@ namespace TelneMex.Audio
             gh.Width = width;
             gh.Height = height;
             gh.Remaind = samplesCount;
-            gh.PerColumn = Mathf.FloorToInt(samplesCount / (float)width);
+            gh.PerColumn = Mathf.CeilToInt(samplesCount / (float)width);
             gh.NumOfRead = 0;
             gh.Bounds = new float[2];
             gh.ColumnCounter = 0;

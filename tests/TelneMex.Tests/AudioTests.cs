@@ -136,6 +136,11 @@ namespace TelneMex.Tests
 
             Assert.All(Enumerable.Range(52, 17), x => Assert.Equal(15, Green(x)));
             Assert.All(Enumerable.Range(0, 48).Concat(Enumerable.Range(72, 28)), x => Assert.Equal(1, Green(x)));
+
+            // 88200 frames over 1000 columns: no column past the width wraps into the next row.
+            var wide = new AudioGraphGenerator(1000, description.UniqueIdentifier, StandardSchedulers.coroutineScheduler);
+            Headless.Until(() => wide.AudioTexture.GetPixel(990, 7) == Color.green);
+            Assert.Equal(Color.black, wide.AudioTexture.GetPixel(0, 8));
         }
 
         [Fact]
