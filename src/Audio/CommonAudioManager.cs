@@ -28,6 +28,8 @@ namespace TelneMex.Audio
 			[NotNull]
 			private readonly IRunner _scheduler;
 
+			public bool IsFailed { get; private set; }
+
 			public AudioProxy([NotNull] AudioFileDescription description, [NotNull] Uri uri, [NotNull] IRunner scheduler)
 			{
 				_audioItem.AudioDescription = description;
@@ -64,7 +66,8 @@ namespace TelneMex.Audio
 					{
 						// On a load error, queued subscribers still receive the item, with Clip
 						// unset.
-						CallInMainThread().ThreadSafeRunOnSchedule(StandardSchedulers.multiThreadScheduler);
+						IsFailed = true;
+						CallInMainThread().ThreadSafeRunOnSchedule(_scheduler);
 					});
 			}
 
@@ -88,7 +91,8 @@ namespace TelneMex.Audio
 		public const string DEFAULT_AUDIO_EXT = ".ogg";
 
 		/// <summary>
-		/// Entries are kept for the manager's lifetime, so a file is fetched at most once per mode.
+		/// Entries are kept for the manager's lifetime, so a file is fetched at most once per mode;
+		/// after a failed load the next request fetches it again.
 		/// </summary>
 		private readonly IDictionary<string, AudioProxy> _audioProxies = new Dictionary<string, AudioProxy>();
 
@@ -127,7 +131,7 @@ namespace TelneMex.Audio
 		private void LoadImpl([NotNull] AudioFileDescription description, [NotNull] Action<AudioItem> result, bool isLoadStream)
 		{
 			var uid = !isLoadStream ? description.UniqueIdentifier : "Stream" + description.UniqueIdentifier;
-			if (_audioProxies.ContainsKey(uid))
+			if (_audioProxies.ContainsKey(uid) && !_audioProxies[uid].IsFailed)
 			{
 				_audioProxies[uid].Subscribe(result);
 			}
@@ -135,7 +139,7 @@ namespace TelneMex.Audio
 			{
 				var proxy = new AudioProxy(description, new Uri(GetPath(description)), _scheduler);
 				proxy.Subscribe(result);
-				_audioProxies.Add(uid, proxy);
+				_audioProxies[uid] = proxy;
 				proxy.CreateTask(isLoadStream).ThreadSafeRunOnSchedule(_scheduler);
 			}
 		}

@@ -123,6 +123,26 @@ namespace TelneMex.Tests
         }
 
         [Fact]
+        public void FailedLoadCallsBackOnTheMainThreadAndTheNextRequestLoadsAgain()
+        {
+            Headless.Reset();
+            var presentation = Media.NewPresentation();
+            var description = Import(Media.Make("retry.ogg", "-f lavfi -i sine=duration=1 -c:a libvorbis"));
+            var stored = presentation.AudioManager.GetPath(description);
+            File.Move(stored, stored + ".away");
+
+            var calls = new List<(bool main, AudioClip clip)>();
+            CommonAudioManager.LoadNonStraem(description, item => calls.Add((Engine.IsMainThread, item.Clip)));
+            Headless.Until(() => calls.Count == 1);
+            File.Move(stored + ".away", stored);
+            CommonAudioManager.LoadNonStraem(description, item => calls.Add((Engine.IsMainThread, item.Clip)));
+            Headless.Until(() => calls.Count == 2);
+
+            Assert.Equal((true, null), calls[0]);
+            Assert.Equal("retry", calls[1].clip.name);
+        }
+
+        [Fact]
         public void WaveformShowsBarsWhereAStereoClipIsLoud()
         {
             Headless.Reset();
