@@ -114,6 +114,11 @@ namespace TelneMex.Audio
             _loudnessSlider.OnPointerUpAsObservable()
                            .Subscribe(value =>
                                       {
+                                          if (_loudnessPopupInstance == null)
+                                          {
+                                              return;
+                                          }
+
                                           Destroy(_loudnessPopupInstance.gameObject);
                                       }, Debug.LogException);
         }
