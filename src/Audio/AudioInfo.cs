@@ -41,6 +41,7 @@ namespace TelneMex.Audio
                 
                 var result = _ffprobe.StandardOutput.ReadToEnd();
                 _ffprobe.WaitForExit();
+                _ffprobe.Dispose();
 
                 audioInformation.ParseData(result);
             }

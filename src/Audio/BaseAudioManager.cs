@@ -41,8 +41,8 @@ namespace TelneMex.Audio
 
 		/// <summary>
 		/// operationResult receives either a description or an exception. Non-ogg sources are first
-		/// converted to converted_file.ogg in the temp folder, and that file is reused for every
-		/// conversion.
+		/// converted to converted_&lt;uid&gt;.ogg in the temp folder, so overlapping conversions of
+		/// different files write different files.
 		/// </summary>
 		public void Import(Uri uri, Action<AudioFileDescription, Exception> operationResult, string name = null)
 		{
@@ -76,7 +76,7 @@ namespace TelneMex.Audio
 				}
 				else
 				{
-					var convertedUri = new Uri(System.IO.Path.Combine(System.IO.Path.GetTempPath(), "converted_file.ogg"));
+					var convertedUri = new Uri(System.IO.Path.Combine(System.IO.Path.GetTempPath(), "converted_" + uid + ".ogg"));
 					AudioConverter.Instance.Convert(path, WWW.UnEscapeURL(convertedUri.AbsolutePath),
 						(result, value) =>
 						{

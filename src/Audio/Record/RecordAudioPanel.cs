@@ -78,6 +78,7 @@ namespace TelneMex.Audio.Record
         {
             _panel.SetActive(false);
             MicrophoneInput.Instance.StopRecord();
+            CancelInvoke(nameof(UpdateRecordData));
             base.HideWindow();
             Configuration.MainStorage.SubscriberManager.Unsubcribe<MicrophoneData>(this);
         }
