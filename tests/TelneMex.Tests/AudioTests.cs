@@ -123,6 +123,26 @@ namespace TelneMex.Tests
         }
 
         [Fact]
+        public void FailedLoadCallsBackOnTheMainThreadAndTheNextRequestLoadsAgain()
+        {
+            Headless.Reset();
+            var presentation = Media.NewPresentation();
+            var description = Import(Media.Make("retry.ogg", "-f lavfi -i sine=duration=1 -c:a libvorbis"));
+            var stored = presentation.AudioManager.GetPath(description);
+            File.Move(stored, stored + ".away");
+
+            var calls = new List<(bool main, AudioClip clip)>();
+            CommonAudioManager.LoadNonStraem(description, item => calls.Add((Engine.IsMainThread, item.Clip)));
+            Headless.Until(() => calls.Count == 1);
+            File.Move(stored + ".away", stored);
+            CommonAudioManager.LoadNonStraem(description, item => calls.Add((Engine.IsMainThread, item.Clip)));
+            Headless.Until(() => calls.Count == 2);
+
+            Assert.Equal((true, null), calls[0]);
+            Assert.Equal("retry", calls[1].clip.name);
+        }
+
+        [Fact]
         public void WaveformShowsBarsWhereAStereoClipIsLoud()
         {
             Headless.Reset();
@@ -136,6 +156,11 @@ namespace TelneMex.Tests
 
             Assert.All(Enumerable.Range(52, 17), x => Assert.Equal(15, Green(x)));
             Assert.All(Enumerable.Range(0, 48).Concat(Enumerable.Range(72, 28)), x => Assert.Equal(1, Green(x)));
+
+            // 88200 frames over 1000 columns: no column past the width wraps into the next row.
+            var wide = new AudioGraphGenerator(1000, description.UniqueIdentifier, StandardSchedulers.coroutineScheduler);
+            Headless.Until(() => wide.AudioTexture.GetPixel(990, 7) == Color.green);
+            Assert.Equal(Color.black, wide.AudioTexture.GetPixel(0, 8));
         }
 
         [Fact]
