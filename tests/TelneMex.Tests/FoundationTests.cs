@@ -1,4 +1,7 @@
+using System.IO;
 using System.Linq;
+using TelneMex.Core.Data;
+using TelneMex.Core.Data.Containers;
 using TelneMex.Player;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -41,6 +44,20 @@ namespace TelneMex.Tests
             Assert.Equal(-1, Application.targetFrameRate);
             idleLock.Dispose();
             Assert.Equal(30, Application.targetFrameRate);
+        }
+
+        [Fact]
+        public void ZipContainerWritesASaveAndARemovalOnDisposeWithinTheArchiveDelay()
+        {
+            var zip = new System.Uri(Path.Combine(Path.GetTempPath(), System.Guid.NewGuid() + ".zip"));
+            var container = new ZipContainer(zip);
+            container.Put("text", "note");
+            container.Dispose();
+            container = new ZipContainer(zip);
+            Assert.True(container.Contains<string>("note"));
+            container.Remove<string, string>("note");
+            container.Dispose();
+            using (container = new ZipContainer(zip)) Assert.False(container.Contains<string>("note"));
         }
     }
 }

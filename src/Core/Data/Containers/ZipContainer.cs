@@ -32,6 +32,7 @@ namespace TelneMex.Core.Data.Containers
         private readonly Uri _zipFile;
         
         private int _revisionNumber;
+        private int _archivedRevision;
 
         public ZipContainer(Uri zipFile, [CanBeNull] Context context = null)
         {
@@ -87,6 +88,7 @@ namespace TelneMex.Core.Data.Containers
         public void Remove<TKey, TValue>(TKey key = default(TKey))
         {
             _innerContainer.Remove<TKey, TValue>(key);
+            this.ScheduleArchivation();
         }
 
         public IEnumerable<TKey> Query<TKey, TQuery>(Type type, TQuery query = default(TQuery))
@@ -96,8 +98,19 @@ namespace TelneMex.Core.Data.Containers
 
         public void Dispose()
         {
+            _revisionMutex.WaitOne();
+            // A save still waiting for its archive is zipped here, before the folder goes; the
+            // waiting task then finds a newer revision and skips.
+            bool isArchivationPending = _archivedRevision != _revisionNumber;
+            _archivedRevision = _revisionNumber = _revisionNumber + 1;
+            _revisionMutex.ReleaseMutex();
+            _zipFileMutex.WaitOne();
             try
             {
+                if(isArchivationPending)
+                {
+                    this.DoZip(_tempDirectory, WWW.UnEscapeURL(_zipFile.AbsolutePath));
+                }
                 if(Directory.Exists(_tempDirectory))
                 {
                     Directory.Delete(_tempDirectory, true);
@@ -106,6 +119,10 @@ namespace TelneMex.Core.Data.Containers
             catch(Exception e)
             {
                 Debug.LogException(e);
+            }
+            finally
+            {
+                _zipFileMutex.ReleaseMutex();
             }
         }
 
@@ -139,6 +156,12 @@ namespace TelneMex.Core.Data.Containers
             // Zipping happens outside the revision mutex, so new saves are not blocked while
             // compressing.
             this.DoZip(_tempDirectory, WWW.UnEscapeURL(_zipFile.AbsolutePath));
+            _revisionMutex.WaitOne();
+            if(requestedRevision == _revisionNumber)
+            {
+                _archivedRevision = requestedRevision;
+            }
+            _revisionMutex.ReleaseMutex();
         }
 
         private void DoZip(string directory, string toZipFile)
