@@ -298,7 +298,12 @@ namespace TelneMex.ExportVideo
 						_onCancelAction();
 					}
 					
+					var exportRenderTexture = _renderCamera.targetTexture;
 					_renderCamera.targetTexture = renderTextureBackup;
+					if (exportRenderTexture != renderTextureBackup)
+					{
+						Destroy(exportRenderTexture);
+					}
 					
 					slidesManager.ScaleLayers(1);
 					foreach (var component in PreviewPlayerProxy.Mediator.PlayableComponents)
@@ -515,6 +520,14 @@ namespace TelneMex.ExportVideo
 
 			var snapshotController = SnapshotController.Instance;
 			var animationSettings = snapshotController.AnimationSettingsList.FirstOrDefault(item => item.Name.Equals(animationName));
+			if (animationSettings == null)
+			{
+				// A transition missing from the settings list plays as none.
+				snapshotController.SetVisible(false);
+				MainThreadDispatcher.StartUpdateMicroCoroutine(worker);
+				return;
+			}
+
 			snapshotController.SetVisible(true);
 
 			var startTexture = animationSettings.ApplyCurrentSlide ? beginTexture : endTexture;

@@ -198,6 +198,29 @@ namespace TelneMex.Tests
         }
 
         [Fact]
+        public void ExportWithAnUnknownTransitionEndsAndDestroysItsRenderTexture()
+        {
+            Open(1);
+            var manager = TelneMex.UI.Slides.SlidesManager.Instance;
+            Call("Canvas/SlideList", "AddSlideWithTemplate");
+            var ids = manager.Collection.OrderedData.Select(data => data.Id).ToArray();
+            manager.Collection.Install(ids[0], 0.5f);
+            manager.Collection.Install(ids[1], 0.5f);
+            manager.Collection.InstalledData[1].TransitionAnimationName = "Gone";
+            var settings = (PublishSettingsData) ((PublishSettingsData) PublishSettingsStorage.Singleton.Data).Clone();
+            (settings.DestPath, settings.FileName, settings.Width, settings.Height) = (Out, "unknown", 320, 180);
+            var camera = Find("Canvas/RenderCamera").GetComponent<Camera>();
+            string result = null;
+            SceneKit.Find<VideoCreator>(Find("Canvas").transform).CreateVideo(settings, path => result = path, message => result = message, () => result = "cancelled");
+            Headless.Until(() => camera.targetTexture.width == 320);
+            var texture = camera.targetTexture;
+            Headless.Until(() => result != null, 60);
+            Headless.Frames(1);
+            Assert.Equal(Path.Combine(Out, "unknown.mp4"), result);
+            Assert.True(texture == null);
+        }
+
+        [Fact]
         public void StopDuringFfmpegGivesNoResultAndTheNextExportSucceeds()
         {
             Open(1);
