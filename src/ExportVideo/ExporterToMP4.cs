@@ -1,5 +1,6 @@
 using System.Collections;
 using System.Diagnostics;
+using System.Globalization;
 using System.IO;
 using UnityEngine;
 using UnityEngine.Events;
@@ -21,7 +22,7 @@ namespace TelneMex.ExportVideo
 				videoSettings.OutputFileName + FileExtension);
 			
 			var videoParameters =
-				$" -y -r {videoSettings.TargetFps} -i \"{Path.Combine(videoSettings.PathToFrames, videoSettings.FrameFileFormat)}\" -t {videoSettings.PresentationLength}";
+				$" -y -r {videoSettings.TargetFps.ToString(CultureInfo.InvariantCulture)} -i \"{Path.Combine(videoSettings.PathToFrames, videoSettings.FrameFileFormat)}\" -t {videoSettings.PresentationLength.ToString(CultureInfo.InvariantCulture)}";
 			
 			var arguments = videoParameters;
 			if (File.Exists(videoSettings.PathToAudioTrack))

@@ -252,6 +252,33 @@ namespace TelneMex.Tests
         }
 
         [Fact]
+        public void ExportTakesAFractionalLengthUnderACommaDecimalLocale()
+        {
+            Open(1);
+            var frames = Directory.CreateDirectory(Path.Combine(Out, "frames")).FullName;
+            File.WriteAllBytes(Path.Combine(frames, "frame000000.jpg"), new Texture2D(32, 32).EncodeToJPG());
+            var model = new VideoSettingsModel
+            {
+                PathToFrames = frames, FrameFileFormat = "frame%06d.jpg", DestinationFolder = Out,
+                OutputFileName = "comma", PresentationLength = 0.5f, TargetFps = 25, VideoQuality = 23
+            };
+            string result = null;
+            var culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                SceneKit.Find<VideoCreator>(Find("Canvas").transform)
+                    .StartCoroutine(PublishSettingsStorage.Singleton.Data.Exporter.ExportVideo(model, path => result = path, message => result = message));
+                Headless.Until(() => result != null);
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
+            Assert.Equal(Path.Combine(Out, "comma.mp4"), result);
+        }
+
+        [Fact]
         public void OpenVideoAndShowInFolderHandThePathToTheDesktopOpener()
         {
             Open(1);
