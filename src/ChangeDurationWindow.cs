@@ -78,6 +78,11 @@ namespace TelneMex
                 Alert.ShowErrorMessage(Localization.Localize("One or more fields contains unsupported symbols"));
                 return;
             }
+            catch (OverflowException)
+            {
+                Alert.ShowErrorMessage(Localization.Localize("One or more fields contains too large a number"));
+                return;
+            }
 
             var duration = (hours * _MINUTES_PER_HOUR + minutes) * _SECONDS_PER_MINUTE + seconds;
             duration = Mathf.Clamp(duration, duration, maxTime);

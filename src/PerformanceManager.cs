@@ -1,4 +1,5 @@
 using System;
+using TelneMex.Utils;
 using UnityEngine;
 
 namespace TelneMex
@@ -22,7 +23,8 @@ namespace TelneMex
 
 			~IdleLock()
 			{
-				ReleaseUnmanagedResources();
+				// The finalizer thread hands the release to the main thread, where the locks are counted.
+				TaskUtil.RunInMainThread(ReleaseUnmanagedResources);
 			}
 		}
 		

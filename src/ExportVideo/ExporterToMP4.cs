@@ -81,6 +81,8 @@ namespace TelneMex.ExportVideo
 					}
 				}
 			
+				// Waits for the error output to be read to its end before it is logged.
+				ffmpegProcess.WaitForExit();
 				errorOccured = ffmpegProcess.ExitCode != 0;
 				ffmpegProcess.Close();
 			}

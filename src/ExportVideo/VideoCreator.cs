@@ -386,6 +386,7 @@ namespace TelneMex.ExportVideo
 				}
 				else
 				{
+					_isHasError = true;
 					throw new Exception("Failed to read back from GPU.");
 				}
 			});
@@ -403,7 +404,7 @@ namespace TelneMex.ExportVideo
 
 		private void SaveFrameBuffer(int frameIndex, NativeArray<Color32> buffer)
 		{
-			if (_isRequireStopExport)
+			if (_isRequireStopExport || _isHasError)
 			{
 				return;
 			}
@@ -506,7 +507,9 @@ namespace TelneMex.ExportVideo
 				.Take(1)
 				.Subscribe(endTexture => RenderSlideFrame(index, 0)
 					.Take(1)
-					.Subscribe(beginTexture => ConfigureSnapshotController(worker, beginTexture, endTexture, animationName)));
+					.Subscribe(beginTexture => ConfigureSnapshotController(worker, beginTexture, endTexture, animationName),
+						error => _isHasError = true),
+					error => _isHasError = true);
 		}
 
 		private void ConfigureSnapshotController(
@@ -594,7 +597,8 @@ namespace TelneMex.ExportVideo
 					.ObserveOnMainThread()
 					.ToYieldInstruction();
 				yield return request;
-				_isRequireStopExport = _isRequireStopExport || request.HasError || request.IsCanceled;
+				_isRequireStopExport = _isRequireStopExport || request.IsCanceled;
+				_isHasError = _isHasError || request.HasError;
 				if (request.HasError)
 				{
 					Debug.LogException(request.Error);
