@@ -298,7 +298,12 @@ namespace TelneMex.ExportVideo
 						_onCancelAction();
 					}
 					
+					var exportRenderTexture = _renderCamera.targetTexture;
 					_renderCamera.targetTexture = renderTextureBackup;
+					if (exportRenderTexture != renderTextureBackup)
+					{
+						Destroy(exportRenderTexture);
+					}
 					
 					slidesManager.ScaleLayers(1);
 					foreach (var component in PreviewPlayerProxy.Mediator.PlayableComponents)
@@ -381,6 +386,7 @@ namespace TelneMex.ExportVideo
 				}
 				else
 				{
+					_isHasError = true;
 					throw new Exception("Failed to read back from GPU.");
 				}
 			});
@@ -398,7 +404,7 @@ namespace TelneMex.ExportVideo
 
 		private void SaveFrameBuffer(int frameIndex, NativeArray<Color32> buffer)
 		{
-			if (_isRequireStopExport)
+			if (_isRequireStopExport || _isHasError)
 			{
 				return;
 			}
@@ -501,7 +507,9 @@ namespace TelneMex.ExportVideo
 				.Take(1)
 				.Subscribe(endTexture => RenderSlideFrame(index, 0)
 					.Take(1)
-					.Subscribe(beginTexture => ConfigureSnapshotController(worker, beginTexture, endTexture, animationName)));
+					.Subscribe(beginTexture => ConfigureSnapshotController(worker, beginTexture, endTexture, animationName),
+						error => _isHasError = true),
+					error => _isHasError = true);
 		}
 
 		private void ConfigureSnapshotController(
@@ -515,6 +523,14 @@ namespace TelneMex.ExportVideo
 
 			var snapshotController = SnapshotController.Instance;
 			var animationSettings = snapshotController.AnimationSettingsList.FirstOrDefault(item => item.Name.Equals(animationName));
+			if (animationSettings == null)
+			{
+				// A transition missing from the settings list plays as none.
+				snapshotController.SetVisible(false);
+				MainThreadDispatcher.StartUpdateMicroCoroutine(worker);
+				return;
+			}
+
 			snapshotController.SetVisible(true);
 
 			var startTexture = animationSettings.ApplyCurrentSlide ? beginTexture : endTexture;
@@ -581,7 +597,8 @@ namespace TelneMex.ExportVideo
 					.ObserveOnMainThread()
 					.ToYieldInstruction();
 				yield return request;
-				_isRequireStopExport = _isRequireStopExport || request.HasError || request.IsCanceled;
+				_isRequireStopExport = _isRequireStopExport || request.IsCanceled;
+				_isHasError = _isHasError || request.HasError;
 				if (request.HasError)
 				{
 					Debug.LogException(request.Error);

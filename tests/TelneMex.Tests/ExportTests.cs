@@ -198,6 +198,29 @@ namespace TelneMex.Tests
         }
 
         [Fact]
+        public void ExportWithAnUnknownTransitionEndsAndDestroysItsRenderTexture()
+        {
+            Open(1);
+            var manager = TelneMex.UI.Slides.SlidesManager.Instance;
+            Call("Canvas/SlideList", "AddSlideWithTemplate");
+            var ids = manager.Collection.OrderedData.Select(data => data.Id).ToArray();
+            manager.Collection.Install(ids[0], 0.5f);
+            manager.Collection.Install(ids[1], 0.5f);
+            manager.Collection.InstalledData[1].TransitionAnimationName = "Gone";
+            var settings = (PublishSettingsData) ((PublishSettingsData) PublishSettingsStorage.Singleton.Data).Clone();
+            (settings.DestPath, settings.FileName, settings.Width, settings.Height) = (Out, "unknown", 320, 180);
+            var camera = Find("Canvas/RenderCamera").GetComponent<Camera>();
+            string result = null;
+            SceneKit.Find<VideoCreator>(Find("Canvas").transform).CreateVideo(settings, path => result = path, message => result = message, () => result = "cancelled");
+            Headless.Until(() => camera.targetTexture.width == 320);
+            var texture = camera.targetTexture;
+            Headless.Until(() => result != null, 60);
+            Headless.Frames(1);
+            Assert.Equal(Path.Combine(Out, "unknown.mp4"), result);
+            Assert.True(texture == null);
+        }
+
+        [Fact]
         public void StopDuringFfmpegGivesNoResultAndTheNextExportSucceeds()
         {
             Open(1);
@@ -226,6 +249,33 @@ namespace TelneMex.Tests
             Assert.Null(result);
 
             Assert.Equal(Path.Combine(Out, "next.mp4"), Export("next", true));
+        }
+
+        [Fact]
+        public void ExportTakesAFractionalLengthUnderACommaDecimalLocale()
+        {
+            Open(1);
+            var frames = Directory.CreateDirectory(Path.Combine(Out, "frames")).FullName;
+            File.WriteAllBytes(Path.Combine(frames, "frame000000.jpg"), new Texture2D(32, 32).EncodeToJPG());
+            var model = new VideoSettingsModel
+            {
+                PathToFrames = frames, FrameFileFormat = "frame%06d.jpg", DestinationFolder = Out,
+                OutputFileName = "comma", PresentationLength = 0.5f, TargetFps = 25, VideoQuality = 23
+            };
+            string result = null;
+            var culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                SceneKit.Find<VideoCreator>(Find("Canvas").transform)
+                    .StartCoroutine(PublishSettingsStorage.Singleton.Data.Exporter.ExportVideo(model, path => result = path, message => result = message));
+                Headless.Until(() => result != null);
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
+            Assert.Equal(Path.Combine(Out, "comma.mp4"), result);
         }
 
         [Fact]
