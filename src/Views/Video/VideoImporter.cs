@@ -107,13 +107,24 @@ namespace TelneMex.Views.Video
                                 var xmlSerializer = new XmlSerializer(typeof(VideoStreamList));
                                 using (var reader = XmlReader.Create(new StringReader(processOutput)))
                                 {
-                                    var streamList = (VideoStreamList)xmlSerializer.Deserialize(reader);
-                                    observer.OnNext(streamList);
+                                    VideoStreamList streamList;
+                                    try
+                                    {
+                                        streamList = (VideoStreamList)xmlSerializer.Deserialize(reader);
+                                    }
+                                    catch (InvalidOperationException exception)
+                                    {
+                                        observer.OnError(exception);
+                                        return;
+                                    }
+
                                     if (streamList.Error != null)
                                     {
                                         observer.OnError(new InvalidOperationException(streamList.Error.Message));
+                                        return;
                                     }
 
+                                    observer.OnNext(streamList);
                                     observer.OnCompleted();
                                 }
                             }, observer.OnError);
