@@ -241,6 +241,8 @@ namespace TelneMex.Pixabay
             {
                 OnApiError.Invoke(www.error);
             }
+
+            www.Dispose();
         }
 
         /// <summary>
@@ -266,6 +268,7 @@ namespace TelneMex.Pixabay
             {
                 ApiKey = apiKey;
                 OnTestOk.Invoke();
+                www.Dispose();
                 yield break;
             }
 
@@ -273,6 +276,7 @@ namespace TelneMex.Pixabay
             // The failure report prefers the response body and falls back to the error string.
             var text = !string.IsNullOrEmpty(www.text) ? www.text : www.error;
             OnTestFail.Invoke(text);
+            www.Dispose();
         }
 
         /// <summary>
@@ -375,8 +379,8 @@ namespace TelneMex.Pixabay
                 var pages = uri.Split('/');
                 var page = pages.Length - 1;
 
-                // Only network errors take this branch. Any other response, whatever its HTTP
-                // status, is cached and parsed.
+                // Only network errors take this branch. Any other response is parsed, and cached
+                // unless its HTTP status is an error.
                 if (webRequest.isNetworkError)
                 {
                     Debug.Log(pages[page] + ": Error: " + webRequest.error);
@@ -386,7 +390,7 @@ namespace TelneMex.Pixabay
                 {
                     var json = webRequest.downloadHandler.text;
                     var hashKey = Encoding.ASCII.GetBytes(uri).ComputeObjectId();
-                    if (!_cache.ContainsKey(hashKey))
+                    if (!webRequest.isHttpError && !_cache.ContainsKey(hashKey))
                     {
                         _cache.Add(hashKey, new PixabayCacheData()
                         {

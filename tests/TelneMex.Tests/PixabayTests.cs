@@ -256,7 +256,7 @@ namespace TelneMex.Tests
                 Assert.StartsWith("Warning|Bad response: ", Alerts().Single());
                 Answer("Warning");
             }
-            Assert.Equal(before + 1, Count());
+            Assert.Equal(before + 2, Count());
         }
 
         [Fact]
