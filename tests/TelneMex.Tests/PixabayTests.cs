@@ -348,7 +348,9 @@ namespace TelneMex.Tests
             {
                 Choose("49", "Import");
                 Headless.Until(() => Alerts().Any());
+                Headless.Frames(2);
                 Assert.Equal(new[] { "Warning|Failed to download video" }, Alerts());
+                Assert.Single(received);
             }
             finally
             {

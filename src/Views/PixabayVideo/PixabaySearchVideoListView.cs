@@ -240,10 +240,10 @@ namespace TelneMex.Views.PixabayVideo
 			}
 			DownloadVideoAsync(url, savePath).ObserveOnMainThread()
 			                                 .Take(1)
-			                                 .Subscribe(_ =>
+			                                 .Subscribe(isDownloaded =>
 			                                            {
 				                                            progress.Show(false, null);
-				                                            if (callback != null)
+				                                            if (isDownloaded && callback != null)
 				                                            {
 					                                            callback();
 				                                            }
@@ -265,15 +265,16 @@ namespace TelneMex.Views.PixabayVideo
 			return true;
 		}
 
-		private static IObservable<Unit> DownloadVideoAsync(string url, string savePath)
+		private static IObservable<bool> DownloadVideoAsync(string url, string savePath)
 		{
 			return Observable.Start(() =>
 			                        {
 				                        if (!DownloadUrl(url, savePath))
 				                        {
 					                        TaskUtil.RunSafeInMainThread(() => { Alert.ShowWarningMessage("Failed to download video"); });
+					                        return false;
 				                        }
-				                        return Unit.Default;
+				                        return true;
 			                        });
 		}
 
@@ -369,7 +370,7 @@ namespace TelneMex.Views.PixabayVideo
 				                                             }, message =>
 					                                                {
 					                                                var target = weakCell.Target as IPixabayVideoCellView;
-					                                                if (target == null)
+					                                                if (target == null || (target as MonoBehaviour) == null)
 					                                                {
 						                                                return;
 					                                                }
