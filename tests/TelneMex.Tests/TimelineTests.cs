@@ -281,5 +281,22 @@ namespace TelneMex.Tests
             Undo();
             Assert.Equal((120f, 120), (presentation.PresentationLength, changed));
         }
+
+        [Fact]
+        public void ReopenedTrackBarFollowsAMoveBackToTheStart()
+        {
+            var presentation = TwoSlides();
+            ImportTrack(presentation).Offset = 3;
+            Media.Call("Canvas/SaveButton", "click");
+
+            var reopened = SlideEditorTests.Open(new Presentation(presentation.Id));
+            var cell = Media.Find(Rows).GetComponentInChildren<AudioBarViewCell>();
+            var bar = (RectTransform) cell.transform.Find("Scroll/Viewport/Content/Bar");
+            Assert.Equal(300f, bar.anchoredPosition.x);
+            Call(Rows + "/" + cell.name, "OnMouseDown", 400, 0);
+            Call(Rows + "/" + cell.name, "OnMove", 100, 0);
+            Call(Rows + "/" + cell.name, "OnMouseUp", 100, 0);
+            Assert.Equal((0f, 0f), (reopened.AudioTracks[0].Offset, bar.anchoredPosition.x));
+        }
     }
 }

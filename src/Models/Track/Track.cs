@@ -96,6 +96,7 @@ namespace TelneMex.Models.Track
             if (root.Contains(_TRACK_BEGIN_KEY))
             {
                 _offset = float.Parse(root[_TRACK_BEGIN_KEY].ToString());
+                _reactiveOffset.Value = _offset;
             }
 
             if (root.Contains(_TRACK_NAME_KEY) && root[_TRACK_NAME_KEY] != null)
