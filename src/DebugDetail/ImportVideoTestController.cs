@@ -44,7 +44,7 @@ namespace TelneMex.DebugDetail
             // each picker re-evaluates this after a selection.
             _importButton.interactable = CanImport();
 
-            _selectVideoButton.onClick.AsObservable().Subscribe(_ =>
+            _selectVideoButton.onClick.AsObservable().TakeUntilDisable(this).Subscribe(_ =>
             {
                 var paths = StandaloneFileBrowser.OpenFilePanel(
                     "Select video for import",
@@ -65,7 +65,7 @@ namespace TelneMex.DebugDetail
                 _importButton.interactable = CanImport();
             });
 
-            _selectDestinationButton.onClick.AsObservable().Subscribe(_ =>
+            _selectDestinationButton.onClick.AsObservable().TakeUntilDisable(this).Subscribe(_ =>
             {
                 var paths = StandaloneFileBrowser.OpenFolderPanel(
                     "Select destination folder",
@@ -86,7 +86,7 @@ namespace TelneMex.DebugDetail
                 _importButton.interactable = CanImport();
             });
 
-            _importButton.onClick.AsObservable().Subscribe(_ =>
+            _importButton.onClick.AsObservable().TakeUntilDisable(this).Subscribe(_ =>
             {
                 var importer = new VideoImporter();
                 _loader.Show(true, null);

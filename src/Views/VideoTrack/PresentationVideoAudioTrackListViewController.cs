@@ -69,6 +69,13 @@ namespace TelneMex.Views.VideoTrack
             container.SubscriberManager.Subscribe<VideoTrackModel>(_videoTrackListener);
         }
 
+        protected override void OnDisable()
+        {
+            Presentation.Current.Container.SubscriberManager.Unsubcribe<VideoTrackModel>(_videoTrackListener);
+
+            base.OnDisable();
+        }
+
         protected override void DidAddAudioTrack(AudioTrack track)
         {
             base.DidAddAudioTrack(track);

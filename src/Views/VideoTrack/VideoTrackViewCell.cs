@@ -27,7 +27,7 @@ namespace TelneMex.Views.VideoTrack
 
 				if (track is IBehindReactive behindReactive)
 				{
-					_behindFlagSubscription = behindReactive.ReactiveBehindFlag.Subscribe(value =>
+					_behindFlagSubscription = behindReactive.ReactiveBehindFlag.TakeUntilDestroy(this).Subscribe(value =>
 					{
 						_layerSwitcher.isOn = value;
 					});
