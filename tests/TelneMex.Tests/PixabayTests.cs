@@ -256,7 +256,7 @@ namespace TelneMex.Tests
                 Assert.StartsWith("Warning|Bad response: ", Alerts().Single());
                 Answer("Warning");
             }
-            Assert.Equal(before + 1, Count());
+            Assert.Equal(before + 2, Count());
         }
 
         [Fact]
@@ -348,7 +348,9 @@ namespace TelneMex.Tests
             {
                 Choose("49", "Import");
                 Headless.Until(() => Alerts().Any());
+                Headless.Frames(2);
                 Assert.Equal(new[] { "Warning|Failed to download video" }, Alerts());
+                Assert.Single(received);
             }
             finally
             {
