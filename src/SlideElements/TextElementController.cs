@@ -215,7 +215,7 @@ namespace TelneMex.SlideElements
 			}
 
 			Vector2 position = rt.localPosition;
-			float changedOffset = (textHeight2 - rt.rect.height) * 0.5f;
+			float changedOffset = (textHeight2 - textHeight) * 0.5f;
 			float angle = (rt.localRotation.eulerAngles.z) * (Mathf.PI / 180);
 
 			float rotatedOffsetX = -changedOffset * Mathf.Sin(angle);
@@ -293,7 +293,7 @@ namespace TelneMex.SlideElements
 
 		public void ChangeFontSize(int fontSize)
 		{
-			if (_textField.fontSize == fontSize)
+			if (_data.FontSize == fontSize)
 			{
 				return;
 			}

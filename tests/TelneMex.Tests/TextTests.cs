@@ -115,6 +115,18 @@ namespace TelneMex.Tests
         }
 
         [Fact]
+        public void TextThatGrowsKeepsItsBottomEdge()
+        {
+            Open();
+            var text = AddText();
+            var before = text.TransformData;
+            Type(text.GetComponentInChildren<InputField>(), "One\nTwo\nThree\nFour");
+            var after = text.TransformData;
+            Assert.True(after.Height > before.Height + 1);
+            Assert.Equal(before.RectPosition.y - before.Height / 2, after.RectPosition.y - after.Height / 2, 3);
+        }
+
+        [Fact]
         public void FormatsReachTheSelectedTextAndUndoOneByOne()
         {
             Open();
@@ -144,6 +156,25 @@ namespace TelneMex.Tests
             Assert.Equal(FontStyle.Normal, Data(text).Style);
             Undo();
             Assert.Equal(Constants.DEFAULT_FONT_SIZE, Data(text).FontSize);
+        }
+
+        [Fact]
+        public void SizePickedWhileTheFontIsScaledIsStored()
+        {
+            Open();
+            var text = AddText();
+            Pick(Settings + "SizeDropdown", "24px");
+            Configuration.FontScale.Value = 0.5f;
+            try
+            {
+                Pick(Settings + "SizeDropdown", "12px");
+                Assert.Equal(12, Data(text).FontSize);
+                Assert.Equal(6, text.TextField.fontSize);
+            }
+            finally
+            {
+                Configuration.FontScale.Value = 1f;
+            }
         }
 
         [Fact]
