@@ -163,6 +163,19 @@ namespace TelneMex.Tests
         }
 
         [Fact]
+        public void DuplicateKeepsItsOwnFontData()
+        {
+            OpenNew();
+            ((ClassicSlideListViewCell) Cells()[0]).OnCallDuplication();
+            var copy = Manager.Collection.GetSlideData(Ids()[1]);
+            copy.BackupData.FontName = "Georgia";
+            copy.RestoredData.FontSize = 40;
+            var source = Manager.Collection.GetSlideData(Ids()[0]);
+            Assert.Null(source.BackupData.FontName);
+            Assert.Null(source.RestoredData.FontSize);
+        }
+
+        [Fact]
         public void BackgroundFollowsTheTemplateType()
         {
             var presentation = OpenNew();

@@ -583,6 +583,8 @@ namespace TelneMex.UI.Slides
         {
             var newSlideData = (SlideData)MemberwiseClone();
             newSlideData.Id = newId;
+            newSlideData.RestoredData = RestoredData.Clone();
+            newSlideData.BackupData = BackupData.Clone();
             return newSlideData;
         }
 
@@ -662,6 +664,11 @@ namespace TelneMex.UI.Slides
             public FontStyle? FontStyle { get; set; }
             [CanBeNull, System.Xml.Serialization.XmlIgnore]
             public TextAnchor? TextAnchor { get; set; }
+
+            public BulkData Clone()
+            {
+                return (BulkData)MemberwiseClone();
+            }
         }
     }
 }
