@@ -121,7 +121,7 @@ namespace TelneMex.TextPanel
             var fontIndex = GetFontIndex("Arial");
             if (fontIndex == -1)
             {
-                fontIndex = GetFontIndex("Arial");
+                fontIndex = GetFontIndex(FontManager.NAME_OF_DEFAULT_FONT);
             }
 
             _fontsDropdown.value = fontIndex;
@@ -179,7 +179,7 @@ namespace TelneMex.TextPanel
 
             var cachedCallback = _fontsDropdown.onValueChanged;
             _fontsDropdown.onValueChanged = _emptyDropdownEvent;
-            _fontsDropdown.value = _fontsDropdown.options.FindIndex(option => option.text.Replace(" (UnityEngine.Font", string.Empty).Equals(properties.FontName, StringComparison.OrdinalIgnoreCase));
+            _fontsDropdown.value = _fontsDropdown.options.FindIndex(option => option.text.Replace(" (UnityEngine.Font)", string.Empty).Equals(properties.FontName, StringComparison.OrdinalIgnoreCase));
             _fontsDropdown.onValueChanged = cachedCallback;
             _fontsDropdown.RefreshShownValue();
 

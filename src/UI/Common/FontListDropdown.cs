@@ -46,7 +46,7 @@ namespace TelneMex.UI.Common
             var value = GetFontIndex("Arial");
             if (value == -1)
             {
-                value = GetFontIndex("Arial");
+                value = GetFontIndex(FontManager.NAME_OF_DEFAULT_FONT);
             }
             
             _dropdown.value = value;
