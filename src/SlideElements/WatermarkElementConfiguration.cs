@@ -62,12 +62,22 @@ namespace TelneMex.SlideElements
 
         protected virtual void OnDisable()
         {
-            Element.OnHaveChages -= ElementWasChanged;
+            if (Element != null)
+            {
+                Element.OnHaveChages -= ElementWasChanged;
+            }
             Configuration.MainStorage.SubscriberManager.Unsubcribe<BulkStatus>(BulkListener);
         }
 
         public void Initialize(WatermarkElement watermarkElement)
         {
+            if (Element != null)
+            {
+                Element.MoveToEvent.RemoveListener(SelectableObjectMoves);
+                Element.AlignmentSelectableObjectEvent.RemoveListener(SelectableObjectMoves);
+                Element.RotateEvent.RemoveListener(SelectableObjectRotate);
+                Element.ResizeEvent.RemoveListener(SelectableObjectResize);
+            }
             SlidesManager.Instance.SelectedObject.MoveToEvent.AddListener(SelectableObjectMoves);
             SlidesManager.Instance.SelectedObject.AlignmentSelectableObjectEvent.AddListener(SelectableObjectMoves);
             SlidesManager.Instance.SelectedObject.RotateEvent.AddListener(SelectableObjectRotate);
