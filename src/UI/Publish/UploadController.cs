@@ -75,6 +75,10 @@ namespace TelneMex.UI.Publish
 							ShowAlert(errData.Error);
 						}
 					}
+					else
+					{
+						ShowAlert(exception.Message);
+					}
 				}
 				else if (error is Exception && !(error is UploadCancelingException))
 				{
@@ -100,7 +104,11 @@ namespace TelneMex.UI.Publish
 
 					Debug.Log(string.Format("Vimeo error {0}: {1}" + (!string.IsNullOrEmpty(errorResponse.Link) ? " (" + errorResponse.Link + ")" : string.Empty), errorResponse.ErrorCode, errorResponse.DeveloperMessage));
 				}
-				else if (!(error is UploadCancelingException))
+				else if (error is UploadCancelingException)
+				{
+					return;
+				}
+				else
 				{
 					Exception ex = error as Exception;
 					errorMessage = ex != null ? ex.Message : error.ToString();
