@@ -79,7 +79,7 @@ namespace TelneMex.UI.Dashboard
 					number2 = number2 + (int) ((viewportTransform.rect.height - gridElementHeight - verticalPadding) /
 								 (gridElementHeight + minSpacing));
 					gridLayout.constraintCount = number2;
-					var num2 = viewportTransform.rect.height - gridElementHeight * number2;
+					var num2 = viewportTransform.rect.height - gridElementHeight * number2 - verticalPadding;
 					if (number2 > 1)
 					{
 						var y = num2 / (number2 - 1);

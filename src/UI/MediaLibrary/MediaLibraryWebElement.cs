@@ -60,7 +60,8 @@ namespace TelneMex.UI.MediaLibrary
 								catch (Exception exception)
 								{
 									Debug.LogException(exception);
-									callback(false, 0, 0, null);
+									TaskUtil.RunSafeInMainThread(() =>
+										callback(false, 0, 0, null));
 								}
 							});
 					}, message => { callback(false, 0, 0, null); });

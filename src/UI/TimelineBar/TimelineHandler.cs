@@ -58,6 +58,11 @@ namespace TelneMex.UI.TimelineBar
         
         private void SetPosition()
         {
+            if (Mathf.Approximately(_scale, 0.0f))
+            {
+                return;
+            }
+
             float barOffset = (Presentation.Current.PresentationLength - ParentTransform.rect.width / _scale) * _horizontalScrollValue;
             float timeInBar = _currentTime - barOffset;
             float distance = timeInBar * _scale;

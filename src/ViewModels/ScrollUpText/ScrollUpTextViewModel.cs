@@ -172,8 +172,7 @@ namespace TelneMex.ViewModels.ScrollUpText
             {
                 Debug.LogException(ex);
 
-                UndoController.Singleton.Add(undo, action);
-                action.Invoke();
+                UndoController.Singleton.FinishGroup();
             }
         }
 
