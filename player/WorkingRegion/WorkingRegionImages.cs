@@ -19,7 +19,7 @@ namespace TelneMex.Player
             Button("AddImageButton", tools, elements, nameof(ElementsPanel.AddImage));
             Button("AddWatermarkButton", tools, elements, nameof(ElementsPanel.AddWatermark));
 
-            // Inactive: its OnDisable expects Initialize to have run.
+            // Inactive: it is shown when a watermark is selected.
             var watermarkSettings = SceneKit.Add<WatermarkElementConfiguration>("WatermarkSettings", elements.transform, false);
             var opacity = SceneKit.Add<Slider>("OpacitySlider", watermarkSettings.transform);
             opacity.SetValueWithoutNotify(1f);
