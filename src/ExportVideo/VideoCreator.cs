@@ -364,6 +364,10 @@ namespace TelneMex.ExportVideo
 			var presentationTimeSeconds = presentationTime / 1000.0f;
 			SetAnimationOn(presentationTimeSeconds);
 			yield return PreparePreviewPlayerComponents(presentationTimeSeconds);
+			if (_isRequireStopExport || _isHasError)
+			{
+				yield break;
+			}
 			
 			_renderCamera.Render();
 			RenderTexture.active = _renderCamera.targetTexture;

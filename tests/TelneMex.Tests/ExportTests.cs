@@ -221,6 +221,31 @@ namespace TelneMex.Tests
         }
 
         [Fact]
+        public void CancelWhileFramesArePreparedStopsTheFrames()
+        {
+            Open(60);
+            FirstWindow("cancelled");
+            var log = new StringWriter();
+            var console = Console.Out;
+            Console.SetOut(log);
+            try
+            {
+                Call(Resolution + "/Next", "click");
+                Headless.Until(() => Progress.transform.Find("Overlay/Status").GetComponent<Text>().text.StartsWith("2/3"), 60);
+                Headless.Frames(5);
+                Progress.OnCancel();
+                Headless.Until(() => !Busy);
+                Headless.Frames(10);
+            }
+            finally
+            {
+                Console.SetOut(console);
+            }
+            Assert.DoesNotContain("Exception", log.ToString());
+            Assert.DoesNotContain("Error", log.ToString());
+        }
+
+        [Fact]
         public void StopDuringFfmpegGivesNoResultAndTheNextExportSucceeds()
         {
             Open(1);
