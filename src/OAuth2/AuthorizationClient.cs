@@ -68,6 +68,7 @@ namespace TelneMex.OAuth2
 				catch (Exception exception)
 				{
 					Debug.LogException(exception);
+					_httpListener.Close();
 					urlIndex = ++urlIndex % callbackUrlList.Length;
 				}
 
@@ -187,9 +188,18 @@ namespace TelneMex.OAuth2
 			Debug.Log("Have response");
 			string responseString;
 			var listener = (HttpListener)result.AsyncState;
-			HttpListenerContext context = listener.EndGetContext(result);
+			HttpListenerContext context;
+			try
+			{
+				context = listener.EndGetContext(result);
+				listener.BeginGetContext(ListenerCallback, listener);
+			}
+			catch (Exception exception) when (exception is ObjectDisposedException || exception is HttpListenerException)
+			{
+				// Dispose closed the listener while it waited
+				return;
+			}
 
-			_httpListener.BeginGetContext(ListenerCallback, _httpListener);
 			// Use the context object to stream out a response to the browser
 			HttpListenerRequest request = context.Request;
 
@@ -197,6 +207,7 @@ namespace TelneMex.OAuth2
 					!string.Equals(request.QueryString["state"], _stateValue, StringComparison.Ordinal))
 			{
 				Debug.LogWarning(Constants.AUTHENTICATION_UNDEFINED_ERROR);
+				context.Response.Close();
 				return;
 			}
 
@@ -214,6 +225,7 @@ namespace TelneMex.OAuth2
 			else
 			{
 				Debug.LogWarning(Constants.AUTHENTICATION_UNDEFINED_ERROR);
+				context.Response.Close();
 				return;
 			}
 

@@ -286,13 +286,26 @@ namespace TelneMex.Views.Video
                         EventHandler eventHandler = (sender, e) => handler(sender, e);
                         return eventHandler;
                     },
-                    handler => process.Exited += handler,
-                    handler => process.Exited -= handler);
+                    handler =>
+                    {
+                        process.Exited += handler;
 
-            if (!process.Start())
-            {
-                throw new InvalidOperationException("Could not start process: " + process);
-            }
+                        // Started once the handler is on, so that an early exit is not missed
+                        if (!process.Start())
+                        {
+                            throw new InvalidOperationException("Could not start process: " + process);
+                        }
+                    },
+                    handler =>
+                    {
+                        process.Exited -= handler;
+
+                        if (!process.HasExited)
+                        {
+                            process.Kill();
+                            process.Dispose();
+                        }
+                    });
 
             return sequence;
         }
