@@ -50,47 +50,47 @@ namespace TelneMex.UI.Dashboard
 		{
 			if (gridLayout.constraint == GridLayoutGroup.Constraint.FixedColumnCount)
 			{
-				var number = 1;
+				var columnCount = 1;
 				if (flexibleSpacing)
 				{
-					number = number + (int)
+					columnCount = columnCount + (int)
 						((viewportTransform.rect.width - gridElementWidth - horizontalPadding) /
 						(gridElementWidth + minSpacing));
-					gridLayout.constraintCount = number;
-					var num = viewportTransform.rect.width - gridElementWidth * number - horizontalPadding;
-					if (number > 1)
+					gridLayout.constraintCount = columnCount;
+					var freeWidth = viewportTransform.rect.width - gridElementWidth * columnCount - horizontalPadding;
+					if (columnCount > 1)
 					{
-						var x = num / (number - 1);
+						var x = freeWidth / (columnCount - 1);
 						gridLayout.spacing = new Vector2(x, gridLayout.spacing.y);
 					}
 					return;
 				}
 				
-				number = number + (int)
+				columnCount = columnCount + (int)
 					((viewportTransform.rect.width - gridElementWidth - horizontalPadding) /
 					(gridElementWidth + offsetWidth));
-				gridLayout.constraintCount = number;
+				gridLayout.constraintCount = columnCount;
 			}
 			else if (gridLayout.constraint == GridLayoutGroup.Constraint.FixedRowCount)
 			{
-				var number2 = 1;
+				var rowCount = 1;
 				if (flexibleSpacing)
 				{
-					number2 = number2 + (int) ((viewportTransform.rect.height - gridElementHeight - verticalPadding) /
+					rowCount = rowCount + (int) ((viewportTransform.rect.height - gridElementHeight - verticalPadding) /
 								 (gridElementHeight + minSpacing));
-					gridLayout.constraintCount = number2;
-					var num2 = viewportTransform.rect.height - gridElementHeight * number2 - verticalPadding;
-					if (number2 > 1)
+					gridLayout.constraintCount = rowCount;
+					var freeHeight = viewportTransform.rect.height - gridElementHeight * rowCount - verticalPadding;
+					if (rowCount > 1)
 					{
-						var y = num2 / (number2 - 1);
+						var y = freeHeight / (rowCount - 1);
 						gridLayout.spacing = new Vector2(gridLayout.spacing.x, y);
 					}
 					return;
 				}
 
-				number2 = number2 + (int) ((viewportTransform.rect.height - gridElementHeight - verticalPadding) /
+				rowCount = rowCount + (int) ((viewportTransform.rect.height - gridElementHeight - verticalPadding) /
 							 (gridElementHeight + offsetHeight));
-				gridLayout.constraintCount = number2;
+				gridLayout.constraintCount = rowCount;
 			}
 		}
 	}
