@@ -76,7 +76,7 @@ namespace TelneMex.UI
 
         private void Submit()
         {
-            if (_currentIndex > -1)
+            if (_currentIndex > _ITEM_NOT_FOUND_INDEX)
             {
                 value = _currentIndex;
                 Close();
@@ -90,14 +90,14 @@ namespace TelneMex.UI
             if (_dropdown == null)
                 return;
             var scrollRect = _dropdown.GetComponent<ScrollRect>();
-            var componentsInChildren = _dropdown.GetComponentsInChildren<DropdownItem>();
-            var item = componentsInChildren[index];
-            var num = scrollRect.content.rect.height - scrollRect.viewport.rect.height;
-            if (num > 0.0)
+            var items = _dropdown.GetComponentsInChildren<DropdownItem>();
+            var item = items[index];
+            var scrollableHeight = scrollRect.content.rect.height - scrollRect.viewport.rect.height;
+            if (scrollableHeight > 0.0)
             {
                 var rectTransform = item.rectTransform;
-                var num2 = Mathf.Abs(rectTransform.localPosition.y) - rectTransform.sizeDelta.y * (1f - rectTransform.pivot.y);
-                scrollRect.verticalNormalizedPosition = 1f - num2 / num;
+                var itemTop = Mathf.Abs(rectTransform.localPosition.y) - rectTransform.sizeDelta.y * (1f - rectTransform.pivot.y);
+                scrollRect.verticalNormalizedPosition = 1f - itemTop / scrollableHeight;
                 return;
             }
             scrollRect.verticalNormalizedPosition = 1f;
@@ -105,10 +105,10 @@ namespace TelneMex.UI
 
         private void MarkOptions(string part)
         {
-            var enumerable = _dropdown.GetComponentsInChildren<DropdownItem>().ToArray();
-            for (var index = 0; index < enumerable.Length; ++index)
+            var items = _dropdown.GetComponentsInChildren<DropdownItem>().ToArray();
+            for (var index = 0; index < items.Length; ++index)
             {
-                var dropdownItem = enumerable[index];
+                var dropdownItem = items[index];
                 dropdownItem.text.text = MarkText(options[index].text, part);
             }
         }
@@ -138,8 +138,8 @@ namespace TelneMex.UI
 
         protected override GameObject CreateBlocker(Canvas rootCanvas)
         {
-            var componentsInChildren = _dropdown.GetComponentsInChildren<DropdownItem>();
-            foreach (var dropdownItem in componentsInChildren)
+            var items = _dropdown.GetComponentsInChildren<DropdownItem>();
+            foreach (var dropdownItem in items)
             {
                 var toggle = dropdownItem.toggle;
                 var navigation = dropdownItem.toggle.navigation;
