@@ -8,7 +8,6 @@ using TelneMex.Utils;
 using TelneMex.Utils.UI;
 using JetBrains.Annotations;
 using UnityEngine;
-using UnityEngine.Events;
 
 namespace TelneMex.UI.MediaLibrary
 {
@@ -81,8 +80,7 @@ namespace TelneMex.UI.MediaLibrary
 			{
 				item = CreateCell(string.Empty);
 				item.ElementId = oid;
-				UnityAction onDelete = () => RemoveImage(item);
-				item.OnDeleteEvent = onDelete;
+				item.OnDeleteEvent = () => RemoveImage(item);
 				item.ActivityIndicatorActive = true;
 			}
 
@@ -128,18 +126,18 @@ namespace TelneMex.UI.MediaLibrary
 				new Uri(imagePath),
 				(newOID, thumblnailId) =>
 				{
-					var el = MediaLibraryElementsList.FirstOrDefault(element =>
+					var existing = MediaLibraryElementsList.FirstOrDefault(element =>
 								string.Equals(element.ElementId, newOID));
-					if (el != null)
+					if (existing != null)
 					{
 						RemoveImage(item);
 						return;
 					}
 
 					item.ElementId = newOID;
-					var mediaLibraryData = new ImageMetadata
+					var metadata = new ImageMetadata
 					{ Name = imageName, ThumbnailId = thumblnailId };
-					Configuration.MainStorage.Put(mediaLibraryData, newOID);
+					Configuration.MainStorage.Put(metadata, newOID);
 
 				},
 				error =>
@@ -153,12 +151,11 @@ namespace TelneMex.UI.MediaLibrary
 
 
 
-		protected override MediaLibraryElement CreateCell(string texturePath)
+		protected override MediaLibraryElement CreateCell(string caption)
 		{
-			var element = base.CreateCell(texturePath);
+			var element = base.CreateCell(caption);
 
-			UnityAction onDelete = () => RemoveImage(element);
-			element.OnDeleteEvent = onDelete;
+			element.OnDeleteEvent = () => RemoveImage(element);
 
 			return element;
 		}

@@ -25,17 +25,17 @@ namespace TelneMex.UI.MediaLibrary
 
 		private void RemoveRedudantItems(PixabayData[] dataList)
 		{
-			var aList = new List<MediaLibraryWebElement>();
+			var redundantItems = new List<MediaLibraryWebElement>();
 			foreach (var child in MediaLibraryElementsList)
 			{
 				var element = (MediaLibraryWebElement)child;
 				if (dataList.Any(data => data.Id.Equals(element.PixabayData.Id)))
 					continue;
 
-				aList.Add(element);
+				redundantItems.Add(element);
 			}
 
-			foreach (var badItem in aList)
+			foreach (var badItem in redundantItems)
 			{
 				badItem.StopAllCoroutines();
 				Destroy(badItem.gameObject);
