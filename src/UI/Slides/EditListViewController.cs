@@ -97,25 +97,25 @@ namespace TelneMex.UI.Slides
 
         public void DoDublicate(AbstractEditSlideListViewCell sender)
         {
-            var cur = SlidesManager.Instance.Collection;
-            var cloneSlide = cur.CloneSlide(sender.Content.Id);
+            var collection = SlidesManager.Instance.Collection;
+            var cloneSlide = collection.CloneSlide(sender.Content.Id);
             cloneSlide.DidChangeOrder(cloneSlide.Order + 1);
             UndoController.Singleton.ExecuteAction(
                 () =>
                     {
-                        cur.Insert(cloneSlide);
+                        collection.Insert(cloneSlide);
                     },
 
                 () =>
                     {
-                        cur.Remove(cloneSlide.Id);
+                        collection.Remove(cloneSlide.Id);
                     });
         }
 
         public void DoRemove(AbstractEditSlideListViewCell sender)
         {
-            var sm = SlidesManager.Instance;
-            sm.RequestDeleteSlide(sm.Collection.GetSlideController(sender.Content.Id));
+            var slidesManager = SlidesManager.Instance;
+            slidesManager.RequestDeleteSlide(slidesManager.Collection.GetSlideController(sender.Content.Id));
         }
 
         public override ILoopScrollViewCell ProvideCell(LoopScrollViewController loopScroll, int index)
@@ -123,8 +123,8 @@ namespace TelneMex.UI.Slides
             var cell = loopScroll.DequeueReusableCell() as AbstractEditSlideListViewCell;
             if (cell != null)
                 return cell;
-            var instantiate = Instantiate<GameObject>(_prefabSource);
-            cell = instantiate.GetComponent<AbstractEditSlideListViewCell>();
+            var cellObject = Instantiate<GameObject>(_prefabSource);
+            cell = cellObject.GetComponent<AbstractEditSlideListViewCell>();
             if (cell == null)
                 throw new InvalidOperationException("The prefab of EditSlideListViewCell is broken.");
             cell.SetSelected(false);
