@@ -131,7 +131,7 @@ namespace TelneMex.UI.Slides
 
             HasChanges = false;
             if (Thumbnail == null)
-                Thumbnail = new Texture2D(256, 144, TextureFormat.RGB24, false);
+                Thumbnail = new Texture2D(Constants.THUMBNAIL_WIDTH, Constants.THUMBNAIL_HEIGHT, TextureFormat.RGB24, false);
                 
             ThumbnailRenderer.Instance.MakeThumbnail(this, Thumbnail);
         }
@@ -170,20 +170,19 @@ namespace TelneMex.UI.Slides
             imageElement.name = "Image";
             var goController = imageElement.GetComponent<ImageElement>();
             goController.ParentSlideController = this;
-            var goElementData = elementData;
             goController.ApplyData(transformData);
             if (elementData.Order < 0)
                 goController.transform.SetAsLastSibling();
             else
                 goController.transform.SetSiblingIndex(elementData.Order);
 
-            goElementData.Order = goController.transform.GetSiblingIndex();
+            elementData.Order = goController.transform.GetSiblingIndex();
 			goController.OnHaveChages = RequestThumbnailRender;
-            goController.Data = goElementData;
+            goController.Data = elementData;
             goController.OnRemove = () =>
             {
                 SlidesManager.Instance.RemoveElementFromListOfAllElements(goController);
-                RemoveElement(goElementData.UniqueIdentifier);
+                RemoveElement(elementData.UniqueIdentifier);
                 UpdateElementsOrder();
                 LayersControler.Instance.UpdateElementOrderAccordition();
             };
@@ -276,8 +275,8 @@ namespace TelneMex.UI.Slides
 
             _background.rectTransform.anchorMin = imageTransform.anchorMin;
             _background.rectTransform.anchorMax = imageTransform.anchorMax;
-            _background.rectTransform.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, imageTransform.normolizedWidth * 1280f);
-            _background.rectTransform.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, imageTransform.normolizedHeight * 720f);
+            _background.rectTransform.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, imageTransform.normolizedWidth * Constants.RENDER_CANVAS_WIDTH);
+            _background.rectTransform.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, imageTransform.normolizedHeight * Constants.RENDER_CANVAS_HEIGHT);
         }
 
         public static void UpdateElementOrderAccordition()
@@ -420,16 +419,15 @@ namespace TelneMex.UI.Slides
             var goController = txtElement.GetComponent<TextElementController>();
             goController.ParentSlideController = this;
             
-            var goElementData = data;
             goController.ApplyData(transformData);
             if (data.Order < 0)
                 goController.transform.SetAsLastSibling();
             else
                 goController.transform.SetSiblingIndex(data.Order);
 
-            goElementData.Order = goController.transform.GetSiblingIndex();
+            data.Order = goController.transform.GetSiblingIndex();
             goController.OnHaveChages = RequestThumbnailRender;
-            goController.Data = goElementData;
+            goController.Data = data;
             goController.ApplyData(transformData);
             if (Presentation.Current.IsKineticModeEnabled)
             {
