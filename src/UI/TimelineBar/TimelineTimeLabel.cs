@@ -27,13 +27,13 @@ namespace TelneMex.UI.TimelineBar
 
             _seconds = seconds;
             var timeSpan = TimeSpan.FromSeconds(seconds);
-            float milliseconds = seconds - timeSpan.Hours * 3600 - timeSpan.Minutes * 60;
+            float secondsInMinute = seconds - timeSpan.Hours * Constants.SECONDS_PER_HOUR - timeSpan.Minutes * Constants.SECONDS_PER_MINUTE;
 
-            string timeFormat = Mathf.Approximately(milliseconds, timeSpan.Seconds) ? _TIME_FORMAT : _TIME_FORMAT_WITH_FLOAT_SECONDS;
+            string timeFormat = Mathf.Approximately(secondsInMinute, timeSpan.Seconds) ? _TIME_FORMAT : _TIME_FORMAT_WITH_FLOAT_SECONDS;
             _text.text = string.Format(timeFormat,
                                         timeSpan.Hours,
                                         timeSpan.Minutes,
-                                        milliseconds);
+                                        secondsInMinute);
         }
 
         public void SetFontSize(int size)
