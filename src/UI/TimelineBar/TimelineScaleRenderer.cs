@@ -63,8 +63,7 @@ namespace TelneMex.UI.TimelineBar
 
         public GameObject CreateListViewCell()
         {
-            var timeLabel = Instantiate(_timeLabelPrefab);
-            return timeLabel;
+            return Instantiate(_timeLabelPrefab);
         }
 
         private float EvaluateScale(float scale)
@@ -111,10 +110,10 @@ namespace TelneMex.UI.TimelineBar
             float smallSegmentScale = scale / _SEGMENTS_NUMBER;
             ReturnLabelsToPool();
 
-            float parentScale = Presentation.Current.PresentationLength * _scaleData.Scale;
-            int stepsCount = Mathf.CeilToInt(parentScale / scale);
+            float timelineWidth = Presentation.Current.PresentationLength * _scaleData.Scale;
+            int stepsCount = Mathf.CeilToInt(timelineWidth / scale);
             var lineRendererPoints = new List<Vector2>();
-            float scrollPosition = (parentScale - _scaleData.BaseWidth) * _scrollPosition;
+            float scrollPosition = (timelineWidth - _scaleData.BaseWidth) * _scrollPosition;
             float viewportWidth = _rectTransform.rect.width;
             for (int step = 0; step < stepsCount; step++)
             {
@@ -146,7 +145,7 @@ namespace TelneMex.UI.TimelineBar
                 }
             }
 
-            float endPosition = parentScale - scrollPosition;
+            float endPosition = timelineWidth - scrollPosition;
             if (endPosition >= 0 && endPosition <= viewportWidth)
             {
                 lineRendererPoints.Add(new Vector2(endPosition, 0));

@@ -108,11 +108,11 @@ namespace TelneMex.UI.TimelineBar
         [UsedImplicitly]
         public void OnHorizontalScrollValueChanged(float normalizedPosition)
         {
-            var transform = ScrollRect.content;
-            int childCount = transform.childCount;
+            var content = ScrollRect.content;
+            int childCount = content.childCount;
             for (int childIndex = 0; childIndex < childCount; childIndex++)
             {
-                var cell = transform.GetChild(childIndex).GetComponent<IScrollable>();
+                var cell = content.GetChild(childIndex).GetComponent<IScrollable>();
                 cell?.SetNormalizedScroll(normalizedPosition);
             }
         }
