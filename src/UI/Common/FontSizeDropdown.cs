@@ -42,7 +42,7 @@ namespace TelneMex.UI.Common
             {
                 _dropdown.options.Add(new Dropdown.OptionData(value + "px"));
             }
-            _dropdown.value = 17;
+            _dropdown.value = FontManager.INDEX_OF_DEFAULT_FONT_SIZE;
             _dropdown.RefreshShownValue();
         }
         
