@@ -262,14 +262,14 @@ namespace TelneMex.Views.Track
 		{
 			var track = ReactiveTrack.Value;
 			var end = time + track.Duration;
-			foreach (var track2 in Presentation.Current.AudioTracks.Items)
+			foreach (var otherTrack in Presentation.Current.AudioTracks.Items)
 			{
-				if ((object)track2 == (object)track)
+				if (otherTrack == track)
 				{
 					continue;
 				}
 
-				if (Snap(ref time, end, track2.Offset, track2.Offset + track2.Duration, step))
+				if (Snap(ref time, end, otherTrack.Offset, otherTrack.Offset + otherTrack.Duration, step))
 				{
 					return true;
 				}
