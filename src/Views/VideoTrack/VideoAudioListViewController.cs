@@ -115,9 +115,9 @@ namespace TelneMex.Views.VideoTrack
 
             var viewCell = sender as TelneMex.Views.Track.ITrackCell;
             var keys = VideoTrackKeys.ToArray();
-            var trackBref = Presentation.Current.Container.Get<VideoTrackModel>(keys[index - countAudio]);
+            var videoTrack = Presentation.Current.Container.Get<VideoTrackModel>(keys[index - countAudio]);
 
-            viewCell.ReactiveTrack.Value = trackBref;
+            viewCell.ReactiveTrack.Value = videoTrack;
         }
         
     
