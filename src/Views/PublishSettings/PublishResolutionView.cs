@@ -103,9 +103,9 @@ namespace TelneMex.Views.PublishSettings
         [UsedImplicitly]
         public void OnWidthValueChanged(string value)
         {
-            if (!int.TryParse(value, out var intValue))
+            if (!int.TryParse(value, out var width))
                 return;
-            _data.Width = intValue;
+            _data.Width = width;
         }
 
         [UsedImplicitly]
