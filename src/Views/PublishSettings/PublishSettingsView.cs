@@ -126,7 +126,7 @@ namespace TelneMex.Views.PublishSettings
 
         private void SetDestinationFolderView(string value)
         {
-            _folderPathText.text = value.Length <= 50 ? value : value.Substring(0, 50) + "…";
+            _folderPathText.text = value.Length <= PublishSettingsConstants.MAX_FOLDER_PATH_LENGTH ? value : value.Substring(0, PublishSettingsConstants.MAX_FOLDER_PATH_LENGTH) + "…";
         }
 
         private void SetFileName(string value)
