@@ -14,7 +14,7 @@ namespace TelneMex.Views.ScrollUpText
 
         public LayoutElement LayoutComponent;
 
-        protected void UpdateSize(IScrollUpTextElementData data, bool flag)
+        protected void UpdateSize(IScrollUpTextElementData data, bool useOffset)
         {
             var height = _viewport.rect.height;
             if (data == null)
@@ -25,7 +25,7 @@ namespace TelneMex.Views.ScrollUpText
 
             if (data.UseOffsetFromTop || data.UseOffsetFromBottom)
             {
-                LayoutComponent.minHeight = flag ? height : -1;
+                LayoutComponent.minHeight = useOffset ? height : -1;
 					
                 return;
             }
@@ -35,11 +35,11 @@ namespace TelneMex.Views.ScrollUpText
                 TextGenerationSettings generationSettings = GetTextGenerationSettings(data);
                 string outputText = data.Text;
 
-                var h = TextUtils.GetGenerator().GetPreferredHeight(outputText, generationSettings);
+                var preferredHeight = TextUtils.GetGenerator().GetPreferredHeight(outputText, generationSettings);
 	            float result;
-	            if (h >= height)
+	            if (preferredHeight >= height)
 	            {
-		            if (flag)
+		            if (useOffset)
 		            {
 			            result = height;
 		            }
@@ -50,7 +50,7 @@ namespace TelneMex.Views.ScrollUpText
 	            }
 	            else
 	            {
-		            result = height - h;
+		            result = height - preferredHeight;
 	            }
 
 	            LayoutComponent.minHeight = result;
