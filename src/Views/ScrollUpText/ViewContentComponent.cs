@@ -18,7 +18,7 @@ namespace TelneMex.Views.ScrollUpText
             var parentCanvases = GetComponentsInParent<Canvas>();
             var parentCanvas = parentCanvases[0];
 
-            var textGenerationSettings = new TextGenerationSettings
+            return new TextGenerationSettings
             {
                 textAnchor = data.Alignment,
                 color = data.FontColor,
@@ -39,7 +39,6 @@ namespace TelneMex.Views.ScrollUpText
                 scaleFactor = 1f,
 
             };
-            return textGenerationSettings;
         }
     }
 }
