@@ -115,10 +115,10 @@ namespace TelneMex.ViewModels.ScrollUpText
 
         public void ColorSelectionWasFinished(ScrollUpTextElementData undoData)
         {
-            var rWord = new List<IRichTextData>(_currentData.StyledTextList);
+            var currentRichText = new List<IRichTextData>(_currentData.StyledTextList);
             _currentData.StyledTextList = undoData.StyledTextList;
 
-            UndoController.Singleton.Execute(new RichTextChangeAction(undoData.SlideId, undoData.UniqueIdentifier, rWord));
+            UndoController.Singleton.Execute(new RichTextChangeAction(undoData.SlideId, undoData.UniqueIdentifier, currentRichText));
         }
 
         private void UpdateView()
