@@ -84,10 +84,10 @@ namespace TelneMex.ViewModels.ScrollUpText
 
         private BaseSlideElementController InitScrollUpTextElement(SlideController slide, BaseSlideElement data, TransformData transformData)
         {
-            var obj = Instantiate(_prefab, slide.CommonElementLayer, false);
-            obj.name = "ScrollUpText";
+            var elementObject = Instantiate(_prefab, slide.CommonElementLayer, false);
+            elementObject.name = "ScrollUpText";
 
-            var scrollUpTextView = obj.GetComponent<BaseSlideElementController>();
+            var scrollUpTextView = elementObject.GetComponent<BaseSlideElementController>();
             scrollUpTextView.ParentSlideController = slide;
 
             var elementData = data;
@@ -115,7 +115,7 @@ namespace TelneMex.ViewModels.ScrollUpText
                              .Invoke();
             }
 
-            var editClasses = obj.GetComponents<IEditable>();
+            var editClasses = elementObject.GetComponents<IEditable>();
             foreach (var editClass in editClasses)
             {
                 editClass.SetEditAction(EditAction);
