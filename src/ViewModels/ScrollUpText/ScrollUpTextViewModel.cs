@@ -90,8 +90,6 @@ namespace TelneMex.ViewModels.ScrollUpText
             var scrollUpTextView = elementObject.GetComponent<BaseSlideElementController>();
             scrollUpTextView.ParentSlideController = slide;
 
-            var elementData = data;
-
             if (data.Order < 0)
             {
                 scrollUpTextView.transform.SetAsLastSibling();
@@ -101,8 +99,8 @@ namespace TelneMex.ViewModels.ScrollUpText
                 scrollUpTextView.transform.SetSiblingIndex(data.Order);
             }
 
-            elementData.Order = scrollUpTextView.transform.GetSiblingIndex();
-            scrollUpTextView.Data = elementData;
+            data.Order = scrollUpTextView.transform.GetSiblingIndex();
+            scrollUpTextView.Data = data;
             scrollUpTextView.ApplyData(transformData);
 
             slide.ElementList.Add(scrollUpTextView);
