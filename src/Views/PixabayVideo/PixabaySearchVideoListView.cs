@@ -321,8 +321,8 @@ namespace TelneMex.Views.PixabayVideo
 				for (var index = 0; index < 2; index++)
 				{
 					var position = fourCornersArray[index * 2];
-					var rt = RectTransformUtility.WorldToScreenPoint(null, position);
-					if (!RectTransformUtility.RectangleContainsScreenPoint(scrollRect, rt))
+					var screenPoint = RectTransformUtility.WorldToScreenPoint(null, position);
+					if (!RectTransformUtility.RectangleContainsScreenPoint(scrollRect, screenPoint))
 					{
 						continue;
 					}
