@@ -312,8 +312,7 @@ namespace TelneMex.Views.PixabayVideo
 		private void CheckElementsVisibility(Vector2 scrollOffset)
 		{
 			var scrollRect = _scrollZone.GetComponent<RectTransform>();
-			var elements = _cellList;
-			foreach (var element in elements)
+			foreach (var element in _cellList)
 			{
 				var fourCornersArray = new Vector3[4];
 				element.LocalTransform.GetWorldCorners(fourCornersArray);
