@@ -8,8 +8,8 @@ namespace TelneMex.Views.PixabayVideo
     internal interface IPixabayVideoCellContext
     {
         /// <summary>
-        /// select must be non-null. action receives an int.
+        /// optionNames must be non-null. action receives an int.
         /// </summary>
-        void Set ( [NotNull] IEnumerable<string>  select, Action<int>  action );
+        void Set ( [NotNull] IEnumerable<string>  optionNames, Action<int>  action );
     }
 }

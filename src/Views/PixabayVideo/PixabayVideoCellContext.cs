@@ -15,17 +15,17 @@ namespace TelneMex.Views.PixabayVideo
 
 		private readonly List<GameObject> _options = new List<GameObject>();
 
-		public void Set(IEnumerable<string> select, Action<int> action)
+		public void Set(IEnumerable<string> optionNames, Action<int> action)
 		{
-			var selectArray = select.ToArray();
+			var optionNameArray = optionNames.ToArray();
 			int index = 0;
-			for (; index < selectArray.Length; index++)
+			for (; index < optionNameArray.Length; index++)
 			{
 				var optionIndex = index;
 				if (_options.Count > index)
 				{
 					var optionView = _options[index].GetComponent<IPixabayVideoCellContextOption>();
-					optionView.Set(selectArray[index], ()=>action(optionIndex));
+					optionView.Set(optionNameArray[index], ()=>action(optionIndex));
 				}
 				else
 				{
@@ -33,11 +33,11 @@ namespace TelneMex.Views.PixabayVideo
 					newOptionView.SetActive(true);
 					var optionView = newOptionView.GetComponent<IPixabayVideoCellContextOption>();
 					_options.Add(newOptionView);
-					optionView.Set(selectArray[index], ()=>action(optionIndex));
+					optionView.Set(optionNameArray[index], ()=>action(optionIndex));
 				}
 			}
 
-			if (selectArray.Length >= _options.Count)
+			if (optionNameArray.Length >= _options.Count)
 			{
 				return;
 			}
@@ -47,7 +47,7 @@ namespace TelneMex.Views.PixabayVideo
 				Destroy(_options[index]);
 			}
 				
-			_options.RemoveRange(selectArray.Length, _options.Count - selectArray.Length);
+			_options.RemoveRange(optionNameArray.Length, _options.Count - optionNameArray.Length);
 		}
 	}
 }
