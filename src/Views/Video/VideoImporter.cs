@@ -279,8 +279,7 @@ namespace TelneMex.Views.Video
         {
             Process process = CreateProcess(appPath, parameters);
 
-            IObservable<EventPattern<EventArgs>> sequence =
-                Observable.FromEventPattern<EventHandler, EventArgs>(
+            return Observable.FromEventPattern<EventHandler, EventArgs>(
                     handler =>
                     {
                         EventHandler eventHandler = (sender, e) => handler(sender, e);
@@ -306,8 +305,6 @@ namespace TelneMex.Views.Video
                             process.Dispose();
                         }
                     });
-
-            return sequence;
         }
 
         private Process CreateProcess(string appPath, string parameters)
