@@ -84,13 +84,11 @@ namespace TelneMex.ViewModels.ScrollUpText
 
         private BaseSlideElementController InitScrollUpTextElement(SlideController slide, BaseSlideElement data, TransformData transformData)
         {
-            var obj = Instantiate(_prefab, slide.CommonElementLayer, false);
-            obj.name = "ScrollUpText";
+            var elementObject = Instantiate(_prefab, slide.CommonElementLayer, false);
+            elementObject.name = "ScrollUpText";
 
-            var scrollUpTextView = obj.GetComponent<BaseSlideElementController>();
+            var scrollUpTextView = elementObject.GetComponent<BaseSlideElementController>();
             scrollUpTextView.ParentSlideController = slide;
-
-            var elementData = data;
 
             if (data.Order < 0)
             {
@@ -101,8 +99,8 @@ namespace TelneMex.ViewModels.ScrollUpText
                 scrollUpTextView.transform.SetSiblingIndex(data.Order);
             }
 
-            elementData.Order = scrollUpTextView.transform.GetSiblingIndex();
-            scrollUpTextView.Data = elementData;
+            data.Order = scrollUpTextView.transform.GetSiblingIndex();
+            scrollUpTextView.Data = data;
             scrollUpTextView.ApplyData(transformData);
 
             slide.ElementList.Add(scrollUpTextView);
@@ -115,7 +113,7 @@ namespace TelneMex.ViewModels.ScrollUpText
                              .Invoke();
             }
 
-            var editClasses = obj.GetComponents<IEditable>();
+            var editClasses = elementObject.GetComponents<IEditable>();
             foreach (var editClass in editClasses)
             {
                 editClass.SetEditAction(EditAction);

@@ -312,8 +312,7 @@ namespace TelneMex.Views.PixabayVideo
 		private void CheckElementsVisibility(Vector2 scrollOffset)
 		{
 			var scrollRect = _scrollZone.GetComponent<RectTransform>();
-			var elements = _cellList;
-			foreach (var element in elements)
+			foreach (var element in _cellList)
 			{
 				var fourCornersArray = new Vector3[4];
 				element.LocalTransform.GetWorldCorners(fourCornersArray);
@@ -321,8 +320,8 @@ namespace TelneMex.Views.PixabayVideo
 				for (var index = 0; index < 2; index++)
 				{
 					var position = fourCornersArray[index * 2];
-					var rt = RectTransformUtility.WorldToScreenPoint(null, position);
-					if (!RectTransformUtility.RectangleContainsScreenPoint(scrollRect, rt))
+					var screenPoint = RectTransformUtility.WorldToScreenPoint(null, position);
+					if (!RectTransformUtility.RectangleContainsScreenPoint(scrollRect, screenPoint))
 					{
 						continue;
 					}
