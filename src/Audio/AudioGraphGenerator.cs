@@ -121,8 +121,8 @@ namespace TelneMex.Audio
                     var index = i * channelCount;
                     graphStatus.Bounds[0] = Mathf.Max(Math.Abs(graphStatus.Chunk[index]), graphStatus.Bounds[0]);
 
-                    var secondChExists             = channelCount > 1 ? index + 1 : index;
-                    graphStatus.Bounds[1] = Mathf.Max(Math.Abs(graphStatus.Chunk[secondChExists]), graphStatus.Bounds[1]);
+                    var secondChannelIndex         = channelCount > 1 ? index + 1 : index;
+                    graphStatus.Bounds[1] = Mathf.Max(Math.Abs(graphStatus.Chunk[secondChannelIndex]), graphStatus.Bounds[1]);
                     graphStatus.NumOfRead++;
 
                     if (graphStatus.PerColumn != graphStatus.NumOfRead
@@ -182,26 +182,26 @@ namespace TelneMex.Audio
 
         private static GraphStatus InitGraphStatus(int samplesCount, int channelCount, int width, int height)
         {
-            var gh = new GraphStatus();
+            var graphStatus = new GraphStatus();
 
-            gh.Width = width;
-            gh.Height = height;
-            gh.Remaind = samplesCount;
-            gh.PerColumn = Mathf.CeilToInt(samplesCount / (float)width);
-            gh.NumOfRead = 0;
-            gh.Bounds = new float[2];
-            gh.ColumnCounter = 0;
-            gh.MaxRow = Mathf.CeilToInt(height * 0.5f);
-            gh.Blank = new Color[width * height];
-            gh.Chunk = new float[Math.Min(_MAX_CHUNK_SIZE / channelCount * channelCount, samplesCount * channelCount)];
+            graphStatus.Width = width;
+            graphStatus.Height = height;
+            graphStatus.Remaind = samplesCount;
+            graphStatus.PerColumn = Mathf.CeilToInt(samplesCount / (float)width);
+            graphStatus.NumOfRead = 0;
+            graphStatus.Bounds = new float[2];
+            graphStatus.ColumnCounter = 0;
+            graphStatus.MaxRow = Mathf.CeilToInt(height * 0.5f);
+            graphStatus.Blank = new Color[width * height];
+            graphStatus.Chunk = new float[Math.Min(_MAX_CHUNK_SIZE / channelCount * channelCount, samplesCount * channelCount)];
 
-            var blankTexture = gh.Blank;
+            var blankTexture = graphStatus.Blank;
             for (var j = 0; j < width * height; j++)
             {
                 blankTexture[j] = Color.black;
             }
 
-            return gh;
+            return graphStatus;
         }
     }
 }

@@ -50,9 +50,9 @@ namespace TelneMex.Audio.Record
 				var height = samples[i] * _scale;
 				// An interpolation time of 1 jumps straight to the new height. Smaller values ease
 				// toward it over several frames.
-				var interpolationTime = Mathf.Lerp(_audioSpectrumObjects[i].localScale.y, height, _interpolationTime);
+				var interpolatedHeight = Mathf.Lerp(_audioSpectrumObjects[i].localScale.y, height, _interpolationTime);
 				_audioSpectrumObjects[i].localScale = new Vector3(
-					_audioSpectrumObjects[i].localScale.x, interpolationTime, _audioSpectrumObjects[i].localScale.z);
+					_audioSpectrumObjects[i].localScale.x, interpolatedHeight, _audioSpectrumObjects[i].localScale.z);
 			}
 		}
 	}

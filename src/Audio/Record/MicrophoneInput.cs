@@ -90,8 +90,8 @@ namespace TelneMex.Audio.Record
 			{
 				return;
 			}
-			int startPosition = 0;
-			int newSamples = MicrophoneSource.clip.channels;
+			int framesRead = 0;
+			int channelCount = MicrophoneSource.clip.channels;
 			int currentPosition = Microphone.GetPosition(_microphone);
 			// The write head went backwards, so the looping buffer wrapped. The tail from the last
 			// position to the clip end is copied first, then copying continues from 0. Example: a
@@ -99,8 +99,8 @@ namespace TelneMex.Audio.Record
 			// copied.
 			if (currentPosition < _lastMicrophonePosition)
 			{
-				startPosition = MicrophoneSource.clip.samples - _lastMicrophonePosition;
-				float[] waveData = new float[startPosition * newSamples];
+				framesRead = MicrophoneSource.clip.samples - _lastMicrophonePosition;
+				float[] waveData = new float[framesRead * channelCount];
 				MicrophoneSource.clip.GetData(waveData, _lastMicrophonePosition);
 				_fullSource.AddRange(waveData);
 				_lastMicrophonePosition = 0;
@@ -108,15 +108,15 @@ namespace TelneMex.Audio.Record
 			int samplesToStore = currentPosition - _lastMicrophonePosition;
 			if (samplesToStore > 0)
 			{
-				startPosition += samplesToStore;
-				float[] waveData = new float[samplesToStore * newSamples];
+				framesRead += samplesToStore;
+				float[] waveData = new float[samplesToStore * channelCount];
 				MicrophoneSource.clip.GetData(waveData, _lastMicrophonePosition);
 				_fullSource.AddRange(waveData);
 				_lastMicrophonePosition = currentPosition;
 			}
-			// startPosition holds the frames taken this call. For example, 8400 / 44100 adds about
+			// framesRead holds the frames taken this call. For example, 8400 / 44100 adds about
 			// 0.19 s.
-			_recordTime += startPosition * 1f / _sampleRate;
+			_recordTime += framesRead * 1f / _sampleRate;
 		}
 
 		void Update()
@@ -164,10 +164,10 @@ namespace TelneMex.Audio.Record
 			// looping microphone clip stays assigned.
 			if (_fullSource.Count > 0)
 			{
-				var obj = AudioClip.Create(string.Format("MICROPHONE{0}", DateTime.Now.ToBinary()), 
+				var clip = AudioClip.Create(string.Format("MICROPHONE{0}", DateTime.Now.ToBinary()), 
 					_fullSource.Count, 1, _sampleRate, false);
-				obj.SetData(_fullSource.ToArray(), 0);
-				MicrophoneSource.clip = obj;
+				clip.SetData(_fullSource.ToArray(), 0);
+				MicrophoneSource.clip = clip;
 				MicrophoneSource.loop = false;
 			}
 			_fullSource.Clear();
