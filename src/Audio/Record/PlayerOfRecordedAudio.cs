@@ -18,7 +18,7 @@ namespace TelneMex.Audio.Record
 
         [FormerlySerializedAs("panel")] [SerializeField] private GameObject _panel;
 
-        private int _playAudio;
+        private int _playedSeconds;
 
         [FormerlySerializedAs("playStopLabel")] [SerializeField] private Text _playStopLabel;
 
@@ -50,10 +50,10 @@ namespace TelneMex.Audio.Record
             _playStopLabel.text = "Play";
             MicrophoneInput.Instance.MicrophoneSource.Stop();
             CancelInvoke(nameof(PlayAudio));
-            _playAudio = 0;
-            var time = TimeSpan.FromSeconds(_playAudio);
+            _playedSeconds = 0;
+            var time = TimeSpan.FromSeconds(_playedSeconds);
             _progressLabel.text = $"{time.Hours:D2}h:{time.Minutes:D2}m:{time.Seconds:D2}s";
-            _progressBar.value = _playAudio;
+            _progressBar.value = _playedSeconds;
         }
 
         public void RerecordAudio()
@@ -72,10 +72,10 @@ namespace TelneMex.Audio.Record
                 return;
             }
 
-            var time = TimeSpan.FromSeconds(_playAudio);
+            var time = TimeSpan.FromSeconds(_playedSeconds);
             _progressLabel.text = "Playing: " + $"{time.Hours:D2}h:{time.Minutes:D2}m:{time.Seconds:D2}s";
-            _progressBar.value = _playAudio;
-            _playAudio++;
+            _progressBar.value = _playedSeconds;
+            _playedSeconds++;
         }
 
         [UsedImplicitly]
