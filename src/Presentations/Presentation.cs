@@ -42,9 +42,9 @@ namespace TelneMex.Presentations
 			Container = PresentationManager.GetPresentationContainer(uid);
 			AudioManager = new PresentationAudioManager(uid, Container);
 			
-			_internalData = Container.Contains<InternalData>(checkInMain: false) ? Container.Get<InternalData>() : new InternalData();
+			_internalData = Container.Contains<InternalData>(localCacheOnly: false) ? Container.Get<InternalData>() : new InternalData();
 			
-			if (!Container.Contains<TextFontAndColor>(checkInMain: false))
+			if (!Container.Contains<TextFontAndColor>(localCacheOnly: false))
 				Container.Put(new TextFontAndColor());
 
 			AudioTracks = new AudioTracksData();
@@ -496,10 +496,10 @@ namespace TelneMex.Presentations
 				object element = key.Key;
 				Type type = key.Value;
 
-				if (Container.Contains(element, checkInMain: false, type: type))
+				if (Container.Contains(element, localCacheOnly: false, type: type))
 					continue;
 				
-				if (!main.Contains(element, checkInMain: false, type: type))
+				if (!main.Contains(element, localCacheOnly: false, type: type))
 					continue;
 
 				Container.Put(main.Get<object, object>(element, type), element, type);
@@ -515,9 +515,9 @@ namespace TelneMex.Presentations
 
 			IContainer sourceContainer = null;
 			
-			if (main.Contains<T>(sourceId, checkInMain: false))
+			if (main.Contains<T>(sourceId, localCacheOnly: false))
 				sourceContainer = main;
-			else if (!string.Equals(sourceId, destId) && Container.Contains<T>(sourceId,checkInMain:false))
+			else if (!string.Equals(sourceId, destId) && Container.Contains<T>(sourceId,localCacheOnly:false))
 				sourceContainer = Container;
 			
 			if (sourceContainer == null)

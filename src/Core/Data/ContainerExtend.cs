@@ -16,9 +16,9 @@ namespace TelneMex.Core.Data
         /// <param name="container">Instance of <see cref="IContainer"/>.</param>
         /// <param name="key">Key of the data object.</param>
         /// <param name="localCacheOnly">Checks if <b>true</b> then don't consider persisted objects of this data object.</param>
-        public static bool Contains<TKey, TValue>(this IContainer container, [CanBeNull] TKey key = default, bool checkInMain = false)
+        public static bool Contains<TKey, TValue>(this IContainer container, [CanBeNull] TKey key = default, bool localCacheOnly = false)
         {
-            return container.Contains(key, checkInMain, typeof(TValue));
+            return container.Contains(key, localCacheOnly, typeof(TValue));
         }
 
         /// <summary>
@@ -27,9 +27,9 @@ namespace TelneMex.Core.Data
         /// <param name="container">Instance of <see cref="IContainer"/>.</param>
         /// <param name="key">Key of the data object.</param>
         /// <param name="localCacheOnly">Checks if <b>true</b> then don't consider persisted objects of this data object.</param>
-        public static bool Contains<TValue>(this IContainer container, [CanBeNull] string key, bool checkInMain = false)
+        public static bool Contains<TValue>(this IContainer container, [CanBeNull] string key, bool localCacheOnly = false)
         {
-            return container.Contains<string, TValue>(key, checkInMain);
+            return container.Contains<string, TValue>(key, localCacheOnly);
         }
 
         /// <summary>
@@ -37,11 +37,11 @@ namespace TelneMex.Core.Data
         /// </summary>
         /// <param name="container">Instance of <see cref="IContainer"/>.</param>
         /// <param name="localCacheOnly">Checks if <b>true</b> then don't consider persisted objects of this data object.</param>
-        public static bool Contains<TValue>(this IContainer container, bool checkInMain = false)
+        public static bool Contains<TValue>(this IContainer container, bool localCacheOnly = false)
         {
             // A null key names the one keyless entry per type; FileSystemContainer stores it in a
             // file named "null".
-            return container.Contains<string, TValue>(null, checkInMain);
+            return container.Contains<string, TValue>(null, localCacheOnly);
         }
 
         /// <summary>

@@ -18,7 +18,7 @@ namespace TelneMex.Core.Data
 
         void ClearAll();
 
-        bool Contains<TKey>([CanBeNull] TKey key, bool checkInMain, [NotNull] Type type);
+        bool Contains<TKey>([CanBeNull] TKey key, bool localCacheOnly, [NotNull] Type type);
 
         void Put<TKey, TValue>([NotNull] TValue value, [CanBeNull] TKey key, [NotNull] Type type);
 
