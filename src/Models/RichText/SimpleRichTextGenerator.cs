@@ -28,8 +28,7 @@ namespace TelneMex.Models.RichText
             var rtEndTag = GetEndTag(data);
 
             // Form the generation result using the chunks from described above and text from the data.
-            var result = new SimpleRichTextGeneratorResult { BeginTagLength = rtBeginTag.Length, EndTagLength = rtEndTag.Length, Text = rtBeginTag + data.Text + rtEndTag, BaseData = data };
-            return result;
+            return new SimpleRichTextGeneratorResult { BeginTagLength = rtBeginTag.Length, EndTagLength = rtEndTag.Length, Text = rtBeginTag + data.Text + rtEndTag, BaseData = data };
         }
 
         /// <summary>

@@ -59,13 +59,13 @@ namespace TelneMex.Models.Track
                     return;
                 }
                 
-				var paddedProject = Presentation.Current.PresentationLength;
+				var presentationLength = Presentation.Current.PresentationLength;
 
                 var endTime = value + Duration;
 
-                if ((value < 0 && !Mathf.Approximately(value, 0)) || (endTime > paddedProject && !Mathf.Approximately(endTime, paddedProject)))
+                if ((value < 0 && !Mathf.Approximately(value, 0)) || (endTime > presentationLength && !Mathf.Approximately(endTime, presentationLength)))
                 {
-                    throw new ArgumentOutOfRangeException("value", value, string.Format("Audio begin time {0} is out of range 0 - {1}", value, paddedProject - Duration));
+                    throw new ArgumentOutOfRangeException("value", value, string.Format("Audio begin time {0} is out of range 0 - {1}", value, presentationLength - Duration));
                 }
 
 				_offset = value; 
@@ -76,14 +76,12 @@ namespace TelneMex.Models.Track
 
 		public virtual Hashtable ToJson()
         {
-            var result = new Hashtable
+            return new Hashtable
             {
                 {_TRACK_DURATION_KEY, Duration},
                 {_TRACK_BEGIN_KEY, Offset},
                 {_TRACK_NAME_KEY, ObjectName}
             };
-
-            return result;
         }
 
         protected virtual void FromJson(IDictionary root)
