@@ -59,7 +59,7 @@ namespace TelneMex.Models.RichText
         public RichTextData()
         {
             _textColor = Color.black;
-            _size = 82;
+            _size = Constants.DEFAULT_FONT_SIZE;
             _style = FontStyle.Normal;
             _text = string.Empty;
         }

@@ -46,7 +46,7 @@ namespace TelneMex.Models.ScrollUpText
 		    {
 			    Text = "Double click to edit",
 			    TextColor = defFontAndColor.TextColor,
-			    Size = 82,
+			    Size = Constants.DEFAULT_FONT_SIZE,
 			    Style = FontStyle.Normal
 		    };
 
@@ -68,7 +68,7 @@ namespace TelneMex.Models.ScrollUpText
 			    _fontName = "Arial";
 		    }
 		    
-		    _fontSize = 82;
+		    _fontSize = Constants.DEFAULT_FONT_SIZE;
 		    _fontColor = defFontAndColor.TextColor;
 		    _style = FontStyle.Normal;
 		    _alignment = TextAnchor.UpperCenter;
@@ -239,14 +239,14 @@ namespace TelneMex.Models.ScrollUpText
 	        _fontName = value[_FONT_NAME_PROPERTY_NAME] as string;
 	        _fontSize = (int)(value[_SIZE_PROPERTY_NAME] as long? ?? 0);
 
-	        string colorHex = value[_COLOR_PROPERTY_NAME] as string;
-	        ColorUtility.TryParseHtmlString("#" + colorHex, out _fontColor);
+	        string propertyValue = value[_COLOR_PROPERTY_NAME] as string;
+	        ColorUtility.TryParseHtmlString("#" + propertyValue, out _fontColor);
 	        
-	        colorHex = value[_STYLE_PROPERTY_NAME] as string;
-	        _style = (FontStyle)Enum.Parse(typeof(FontStyle), colorHex);
+	        propertyValue = value[_STYLE_PROPERTY_NAME] as string;
+	        _style = (FontStyle)Enum.Parse(typeof(FontStyle), propertyValue);
 	        
-	        colorHex = value[_ALIGNMENT_PROPERTY_NAME] as string;
-	        _alignment = (TextAnchor)Enum.Parse(typeof(TextAnchor), colorHex);
+	        propertyValue = value[_ALIGNMENT_PROPERTY_NAME] as string;
+	        _alignment = (TextAnchor)Enum.Parse(typeof(TextAnchor), propertyValue);
 
 			_useOffsetFromTop = (bool)value[_START_FROM_BOTTOM_PROPERTY_NAME];
 			_useOffsetFromBottom = (bool)value[_END_ON_TOP_PROPERTY_NAME];
