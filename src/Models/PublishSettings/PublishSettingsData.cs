@@ -1,6 +1,7 @@
 using System;
 
 using TelneMex.ExportVideo;
+using TelneMex.Views.PublishSettings;
 using JetBrains.Annotations;
 using UnityEngine;
 
@@ -29,12 +30,12 @@ namespace TelneMex.Models.PublishSettings
         {
             DestPath = PlayerPrefs.GetString("LastPublishPath", Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments));
             FileName = "EditorProject";
-            VideoQuality = 23;
+            VideoQuality = PublishSettingsConstants.QUALITY_DEFAULT_VALUE;
             IsMetaEnabled = true;
             MetaTitle = "EditorProject";
             MetaDescription = string.Empty;
             MetaKeywords = string.Empty;
-            Fps = 25f;
+            Fps = Constants.VIDEO_FPS;
             Exporter = new ExporterToMP4();
         }
 
