@@ -305,18 +305,18 @@ namespace TelneMex.ExportVideo
 						Destroy(exportRenderTexture);
 					}
 					
-					slidesManager.ScaleLayers(1);
+					slidesManager.ScaleLayers(_DEFAULT_SCALE_FACTOR);
 					foreach (var component in PreviewPlayerProxy.Mediator.PlayableComponents)
 					{
 						if (component is IScalable scalableComponent)
 						{
-							scalableComponent.SetScale(1);
+							scalableComponent.SetScale(_DEFAULT_SCALE_FACTOR);
 						}
 						
 						component.Stop();
 					}
 					
-					Configuration.FontScale.Value = 1;
+					Configuration.FontScale.Value = _DEFAULT_SCALE_FACTOR;
 					
 					foreach (var component in invisibleComponents)
 					{
@@ -339,7 +339,7 @@ namespace TelneMex.ExportVideo
 		private IEnumerator StartProcess()
 		{
 			_targetFrameQuantity = Mathf.CeilToInt(Presentation.Current.PresentationLength * _publishSettings.Fps);
-			_stepPerFrameMilli = (int) (1000.0f / _publishSettings.Fps);
+			_stepPerFrameMilli = (int) (_TIME_COEFFICIENT / _publishSettings.Fps);
 			_timeMilli = 0;
 			_createdFrameTasksCount = 0;
 			_processedFrameTasksCount = 0;
@@ -360,7 +360,7 @@ namespace TelneMex.ExportVideo
 
 		private IEnumerator ProcessFrame(SlideData slide, int localTimeMilli, [NotNull] Action<int> onSlideFinish)
 		{			
-			var presentationTime = (int) (localTimeMilli + slide.StartTime * 1000.0f);
+			var presentationTime = (int) (localTimeMilli + slide.StartTime * _TIME_COEFFICIENT);
 			var presentationTimeSeconds = presentationTime / 1000.0f;
 			SetAnimationOn(presentationTimeSeconds);
 			yield return PreparePreviewPlayerComponents(presentationTimeSeconds);
@@ -396,13 +396,13 @@ namespace TelneMex.ExportVideo
 			});
 
 			localTimeMilli += _stepPerFrameMilli;
-			if (localTimeMilli < slide.Duration * 1000.0f)
+			if (localTimeMilli < slide.Duration * _TIME_COEFFICIENT)
 			{
 				MainThreadDispatcher.StartCoroutine(ProcessFrame(slide, localTimeMilli, onSlideFinish));
 			}
 			else
 			{
-				onSlideFinish((int) (localTimeMilli + slide.StartTime * 1000.0f ));
+				onSlideFinish((int) (localTimeMilli + slide.StartTime * _TIME_COEFFICIENT ));
 			}
 		}
 
@@ -489,7 +489,7 @@ namespace TelneMex.ExportVideo
 			var animationName = slide.TransitionAnimationName;
 			var animated = slide.Order > 0 && !string.IsNullOrEmpty(animationName) && !animationName.Equals("None");
 
-			var localTimeMilli = (int) (_timeMilli - slide.StartTime * 1000.0f);
+			var localTimeMilli = (int) (_timeMilli - slide.StartTime * _TIME_COEFFICIENT);
 			var worker = ProcessFrame(slide, localTimeMilli, nextFrameTime =>
 			{
 				_timeMilli = nextFrameTime;
