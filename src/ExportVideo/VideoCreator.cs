@@ -418,7 +418,7 @@ namespace TelneMex.ExportVideo
 			texture.SetPixels32(buffer.ToArray());
 			texture.Apply();
 			File.WriteAllBytes(frameName, texture.EncodeToJPG(_JPG_ENCODE_QUALITY));
-			_pool.Enquire(texture);
+			_pool.Release(texture);
 		}
 
 		private IObservable<Texture2D> RenderSlideFrame(int index, float time)
@@ -504,7 +504,7 @@ namespace TelneMex.ExportVideo
 
 			while (_slideAnimationTextures.Any())
 			{
-				_pool.Enquire(_slideAnimationTextures.Dequeue());
+				_pool.Release(_slideAnimationTextures.Dequeue());
 			}
 
 			RenderSlideFrame(index - 1, _slideDatas[index - 1].Duration)
@@ -638,7 +638,7 @@ namespace TelneMex.ExportVideo
 				return _storage.Count == 0 ? _factory() : _storage.Dequeue();
 			}
 
-			public void Enquire(Texture2D texture)
+			public void Release(Texture2D texture)
 			{
 				if (_storage.Count < _LIMIT)
 				{
