@@ -21,10 +21,9 @@ namespace TelneMex.ExportVideo
 				videoSettings.DestinationFolder,
 				videoSettings.OutputFileName + FileExtension);
 			
-			var videoParameters =
+			var arguments =
 				$" -y -r {videoSettings.TargetFps.ToString(CultureInfo.InvariantCulture)} -i \"{Path.Combine(videoSettings.PathToFrames, videoSettings.FrameFileFormat)}\" -t {videoSettings.PresentationLength.ToString(CultureInfo.InvariantCulture)}";
 			
-			var arguments = videoParameters;
 			if (File.Exists(videoSettings.PathToAudioTrack))
 			{
 				arguments += $" -i \"{videoSettings.PathToAudioTrack}\" -shortest ";
