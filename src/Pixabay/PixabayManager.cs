@@ -157,18 +157,16 @@ namespace TelneMex.Pixabay
         /// </summary>
         private static string PrepareRequest([NotNull] IDictionary<string, string> dictionary)
         {
-            var array = new string[dictionary.Count];
+            var pairs = new string[dictionary.Count];
             var index = 0;
             foreach (var subPair in dictionary)
             {
-                array[index++] = subPair.Key + "=" + subPair.Value;
+                pairs[index++] = subPair.Key + "=" + subPair.Value;
             }
 
-            Array.Sort(array);
+            Array.Sort(pairs);
 
-            var query = string.Join("&", array);
-
-            return query;
+            return string.Join("&", pairs);
         }
 
         private void ParseJsonResponse(string json)
@@ -376,14 +374,14 @@ namespace TelneMex.Pixabay
                 yield return webRequest.SendWebRequest();
 
                 // The last path segment of the URL serves only as a label in the log lines.
-                var pages = uri.Split('/');
-                var page = pages.Length - 1;
+                var segments = uri.Split('/');
+                var lastSegment = segments.Length - 1;
 
                 // Only network errors take this branch. Any other response is parsed, and cached
                 // unless its HTTP status is an error.
                 if (webRequest.isNetworkError)
                 {
-                    Debug.Log(pages[page] + ": Error: " + webRequest.error);
+                    Debug.Log(segments[lastSegment] + ": Error: " + webRequest.error);
                     OnApiError.Invoke(webRequest.error);
                 }
                 else
@@ -402,7 +400,7 @@ namespace TelneMex.Pixabay
                         SaveCache();
                     }
 
-                    Debug.Log(pages[page] + ":\nReceived: " + json);
+                    Debug.Log(segments[lastSegment] + ":\nReceived: " + json);
                     ParseVideoResponse(json);
                 }
             }
