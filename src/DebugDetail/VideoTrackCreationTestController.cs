@@ -30,7 +30,7 @@ namespace TelneMex.DebugDetail
                     return;
                 }
 
-                if (!(value is VideoTrackModel brief))
+                if (!(value is VideoTrackModel track))
                 {
                     return;
                 }
