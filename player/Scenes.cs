@@ -1,5 +1,5 @@
 // The scenes of the build, in build order. Unity scene files are not written: each scene is its root
-// objects and the links between them; what a scene leaves empty the engine stand-in fills (DESIGN.md).
+// objects and the links between them; what a scene leaves empty the engine stand-in fills.
 using UnityEngine;
 using UnityEngine.SceneManagement;
 

@@ -40,7 +40,7 @@ namespace TelneMex.Tests
             Environment.SetEnvironmentVariable("TELNEMEX_HOSTS", (servers ?? Servers).HostEntries);
             SlideEditorTests.OpenNew();
             var root = GameObject.FindWithTag("WorkingRegionCanvas").transform;
-            var panel = SceneKit.Find<PublishPanel>(root) ?? SceneKit.Add<PublishPanel>("PublishPanel", root); // until the export part shows it
+            var panel = SceneKit.Find<PublishPanel>(root) ?? SceneKit.Add<PublishPanel>("PublishPanel", root);
             var video = Guid.NewGuid().ToByteArray().Concat(new byte[700 * 1024]).ToArray();
             panel.PresentationVideoPath = Path.Combine(Headless.DataFolder, "clip.mp4");
             File.WriteAllBytes(panel.PresentationVideoPath, video);
