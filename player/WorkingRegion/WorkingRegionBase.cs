@@ -57,7 +57,7 @@ namespace TelneMex.Player
             BuildLayers(root, templates);
 
             var camera = Add<Camera>("RenderCamera", root);
-            camera.targetTexture = new RenderTexture(1280, 720, 24);
+            camera.targetTexture = new RenderTexture(Constants.ROUNDED_RENDER_CANVAS_WIDTH, Constants.ROUNDED_RENDER_CANVAS_HEIGHT, 24);
             Add<ThumbnailRenderer>("ThumbnailRenderer", root).Set("_camera", camera);
             Add<HotKeysManager>("HotKeysManager", root);
             Add<ConfigurationCleaner>("ConfigurationCleaner", root);
@@ -79,7 +79,7 @@ namespace TelneMex.Player
             var list = Add<EditListViewController>("SlideList", root);
             var scrollRect = Add<LoopVerticalScrollRect>("ScrollView", list.transform);
             scrollRect.content = (RectTransform) Node("Content", scrollRect.transform).transform;
-            list.Set("_scrollRect", scrollRect).Set("_defaultThumbnails", new Texture2D(256, 144))
+            list.Set("_scrollRect", scrollRect).Set("_defaultThumbnails", new Texture2D(Constants.THUMBNAIL_WIDTH, Constants.THUMBNAIL_HEIGHT))
                 .Set("_reorderableList", scrollRect.content.gameObject.AddComponent<ReorderableList>())
                 .Set("_basicPrefabSource", SlideCell<ClassicSlideListViewCell>("ClassicSlideCell", templates))
                 .Set("_kineticPrefabSource", SlideCell<KineticSlideListViewCell>("KineticSlideCell", templates));
