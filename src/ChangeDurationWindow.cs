@@ -33,7 +33,7 @@ namespace TelneMex
         private InputField _secondField;
 
         private readonly int maxTime = 359999;
-        private int _minimalPresentationDuration = 1;
+        private int _minimalPresentationDuration = Constants.MINIMAL_PRESENTATION_DURATION;
 
         [UsedImplicitly]
         public void Open()

@@ -48,7 +48,7 @@ namespace TelneMex
                 return;
             }
 
-            if (_timeOfLastEvent + 0.2f < Time.time)
+            if (_timeOfLastEvent + Constants.HOT_KEY_TIME_DELAY < Time.time)
             {
                 var currentEvent = Event.current;
                 if (UndoRedo(currentEvent))

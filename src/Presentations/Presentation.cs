@@ -93,7 +93,7 @@ namespace TelneMex.Presentations
 				float lastSlideStartTime = lastSlideData.StartTime;
 				
 				if (!(value >= PresentationSoundLength - 0.001f)
-					|| !(value >= lastSlideStartTime + 0.5f)
+					|| !(value >= lastSlideStartTime + Constants.MINIMAL_SLIDE_DURATION)
 					|| !(value >= PresentationVideoLength() - 0.001f))
 					return;
 				
@@ -132,8 +132,8 @@ namespace TelneMex.Presentations
 			return Mathf.Max(
 				PresentationSoundLength,
 				PresentationVideoLength(),
-				SlidesManager.Instance.Collection.InstalledData.Last().StartTime + 0.5f,
-				1f
+				SlidesManager.Instance.Collection.InstalledData.Last().StartTime + Constants.MINIMAL_SLIDE_DURATION,
+				Constants.MINIMAL_PRESENTATION_DURATION
 			);
 		}
 		
@@ -539,7 +539,7 @@ namespace TelneMex.Presentations
 		[UsedImplicitly]
 		public class InternalData // model class
 		{
-			public float PresentationLength = 120f;
+			public float PresentationLength = Constants.DEFAULT_PRESENTATION_LENGTH;
 			public float SoundsVolume = 1f;
 			public bool IsKineticModeEnabled;
 			public int VersionOfPresentation = Configuration.VersionNumber;

@@ -195,15 +195,15 @@ namespace TelneMex.SlideElements
 
 			if (!Presentation.Current.IsKineticModeEnabled)
 			{
-				if (textWidth < _maxCharacterWidth || textWidth < 32.0f)
+				if (textWidth < _maxCharacterWidth || textWidth < TransformFrameController.MIN_EDGE_SIZE)
 				{
-					textWidth = Mathf.Max(_maxCharacterWidth, 32.0f);
+					textWidth = Mathf.Max(_maxCharacterWidth, TransformFrameController.MIN_EDGE_SIZE);
 				}
 			}
 
 			var tgSettings = _textField.GetGenerationSettings(new Vector2(textWidth, textHeight));
 			float textHeight2 = TextUtils.GetGenerator().GetPreferredHeight(text, tgSettings) + _data.FontSize * _MULTIPLIER_OF_PLACE_AT_END_OF_TEXT;
-			textHeight2 = Mathf.Max(textHeight2, 32.0f);
+			textHeight2 = Mathf.Max(textHeight2, TransformFrameController.MIN_EDGE_SIZE);
 
 
 			rt.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, textWidth);
@@ -216,7 +216,7 @@ namespace TelneMex.SlideElements
 
 			Vector2 position = rt.localPosition;
 			float changedOffset = (textHeight2 - textHeight) * 0.5f;
-			float angle = (rt.localRotation.eulerAngles.z) * (Mathf.PI / 180);
+			float angle = (rt.localRotation.eulerAngles.z) * Mathf.Deg2Rad;
 
 			float rotatedOffsetX = -changedOffset * Mathf.Sin(angle);
 			float rotatedOffsetY = changedOffset * Mathf.Cos(angle);

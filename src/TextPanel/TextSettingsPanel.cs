@@ -160,7 +160,7 @@ namespace TelneMex.TextPanel
                 _fontsSizeDropdown.options.Add(new Dropdown.OptionData(size + "px"));
             }
 
-            _fontsSizeDropdown.value = 17;
+            _fontsSizeDropdown.value = FontManager.INDEX_OF_DEFAULT_FONT_SIZE;
             _fontsSizeDropdown.RefreshShownValue();
         }
 
