@@ -103,8 +103,7 @@ namespace TelneMex.DesignTemplates
             get
             {
                 // Plain concatenation, with the file name supplying the leading slash.
-                var path = Application.streamingAssetsPath + _TEMPLATES_FILENAME;
-                return path;
+                return Application.streamingAssetsPath + _TEMPLATES_FILENAME;
             }
         }
         

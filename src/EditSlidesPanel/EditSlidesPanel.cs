@@ -105,8 +105,7 @@ namespace TelneMex.EditSlidesPanel
 
 		private static void BulkActionClick(bool value)
 		{
-			var manager = SlidesManager.Instance;
-			manager.BulkAction = value;
+			SlidesManager.Instance.BulkAction = value;
 		}
 		
 	}

@@ -200,9 +200,8 @@ namespace TelneMex.EditSlidesPanel
 						continue;
 					}
 
-					var slideData1 = slideData;
-					SetAnimation(slideData1, _animationName);
-					CommitedActions.Add(() => { SetAnimation(slideData1, oldAnimationName); });
+					SetAnimation(slideData, _animationName);
+					CommitedActions.Add(() => { SetAnimation(slideData, oldAnimationName); });
 
 					
 				}

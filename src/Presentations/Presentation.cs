@@ -294,7 +294,7 @@ namespace TelneMex.Presentations
 					continue;
 
 				bool Predicate(KeyValuePair<object, Type> pair) => pair.Value == textureType;
-				foreach (KeyValuePair<object, Type> pair in linkedResources.Where((Func<KeyValuePair<object, Type>, bool>) Predicate))
+				foreach (KeyValuePair<object, Type> pair in linkedResources.Where(Predicate))
 				{
 					result.Add(pair.Key as string);
 				}
