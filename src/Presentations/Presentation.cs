@@ -228,12 +228,12 @@ namespace TelneMex.Presentations
 			}
 			
 			HashSet<string> usedTextures = FindUsedTextures(_slidesManager);
-			foreach (string textureData in Container.Query<Texture2D>())
+			foreach (string textureId in Container.Query<Texture2D>())
 			{
-				if (usedTextures.Contains(textureData))
+				if (usedTextures.Contains(textureId))
 					continue;
 
-				Container.Remove<Texture2D>(textureData);
+				Container.Remove<Texture2D>(textureId);
 			}
 			
 			var videoManager = UnityEngine.Object.FindObjectOfType<VideoManager>();
@@ -320,12 +320,12 @@ namespace TelneMex.Presentations
 			if (_slidesManager != null)
 				_slidesManager.SetPresentation(this);
 
-			string quizDataPath = Path.Combine(PresentationManager.GetPresentationRootPath(Id), _SLIDES);
+			string slidesPath = Path.Combine(PresentationManager.GetPresentationRootPath(Id), _SLIDES);
 			
-			if (!File.Exists(quizDataPath))
+			if (!File.Exists(slidesPath))
 				return;
 
-			string json = File.ReadAllText(quizDataPath);
+			string json = File.ReadAllText(slidesPath);
 			Hashtable root = JsonUtils.FromString(json);
 			
 			if (root != null)
@@ -388,12 +388,12 @@ namespace TelneMex.Presentations
 			if (!root.ContainsKey(_SLIDE_LIST_DATA))
 				return;
 
-			List<object> rootObject = (List<object>)root[_SLIDE_LIST_DATA];
+			List<object> slideList = (List<object>)root[_SLIDE_LIST_DATA];
 			
-			var slideDatas = new SlideData[rootObject.Count];
+			var slideDatas = new SlideData[slideList.Count];
 
 			int slideDataIndex = 0;
-			foreach (object item in rootObject)
+			foreach (object item in slideList)
 			{
 				slideDatas[slideDataIndex] = CreateSlide(item);
 				slideDataIndex++;
@@ -491,10 +491,10 @@ namespace TelneMex.Presentations
 				return;
 			
 			IContainer main = Configuration.MainStorage;
-			foreach (KeyValuePair<object, Type> key in resources)
+			foreach (KeyValuePair<object, Type> resource in resources)
 			{
-				object element = key.Key;
-				Type type = key.Value;
+				object element = resource.Key;
+				Type type = resource.Value;
 
 				if (Container.Contains(element, checkInMain: false, type: type))
 					continue;

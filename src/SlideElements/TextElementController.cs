@@ -202,20 +202,20 @@ namespace TelneMex.SlideElements
 			}
 
 			var tgSettings = _textField.GetGenerationSettings(new Vector2(textWidth, textHeight));
-			float textHeight2 = TextUtils.GetGenerator().GetPreferredHeight(text, tgSettings) + _data.FontSize * _MULTIPLIER_OF_PLACE_AT_END_OF_TEXT;
-			textHeight2 = Mathf.Max(textHeight2, TransformFrameController.MIN_EDGE_SIZE);
+			float newTextHeight = TextUtils.GetGenerator().GetPreferredHeight(text, tgSettings) + _data.FontSize * _MULTIPLIER_OF_PLACE_AT_END_OF_TEXT;
+			newTextHeight = Mathf.Max(newTextHeight, TransformFrameController.MIN_EDGE_SIZE);
 
 
 			rt.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, textWidth);
-			rt.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, textHeight2);
+			rt.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, newTextHeight);
 
-			if (Mathf.Abs(textHeight2 - textHeight) <= 1.0f)
+			if (Mathf.Abs(newTextHeight - textHeight) <= 1.0f)
 			{
 				return;
 			}
 
 			Vector2 position = rt.localPosition;
-			float changedOffset = (textHeight2 - textHeight) * 0.5f;
+			float changedOffset = (newTextHeight - textHeight) * 0.5f;
 			float angle = (rt.localRotation.eulerAngles.z) * Mathf.Deg2Rad;
 
 			float rotatedOffsetX = -changedOffset * Mathf.Sin(angle);
