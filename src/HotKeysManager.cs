@@ -20,11 +20,11 @@ namespace TelneMex
         private static int _disablingCounter = 0;
 
         /// <summary>
-        /// Change _disablingCounter. If flag is true then _disablingCounter will be decremented. Otherwise _disablingCounter will be incremented. If _disablingCounter > 0 then manager will not process pressed keys.
+        /// Change _disablingCounter. If isEnabled is true then _disablingCounter will be decremented. Otherwise _disablingCounter will be incremented. If _disablingCounter > 0 then manager will not process pressed keys.
         /// </summary>
-        public static void SetEnabled(bool flag)
+        public static void SetEnabled(bool isEnabled)
         {
-            if (flag)
+            if (isEnabled)
             {
                 _disablingCounter--;
             }

@@ -18,9 +18,9 @@ namespace TelneMex.EditSlidesPanel
 			_listener = new BulkActionListener(this);
 		}
 
-		private void EnableTool (bool flag)
+		private void EnableTool (bool isEnabled)
 		{
-			_toolButton.interactable = flag;
+			_toolButton.interactable = isEnabled;
 		}
 
 		private void OnEnable()

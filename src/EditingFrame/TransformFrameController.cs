@@ -84,8 +84,8 @@ namespace TelneMex.EditingFrame
 
         protected virtual void OnEnable()
         {
-            bool flag = SlidesManager.Instance.BulkAction;
-            EnableControls(!flag);
+            bool bulkAction = SlidesManager.Instance.BulkAction;
+            EnableControls(!bulkAction);
             Configuration.MainStorage.SubscriberManager.Subscribe<BulkStatus>(BulkListener);
         }
 
@@ -159,10 +159,10 @@ namespace TelneMex.EditingFrame
             _selectedObject.EndRotate();
         }
 
-        protected virtual void EnableControls(bool flag)
+        protected virtual void EnableControls(bool isEnabled)
         {
             bool selectionExist = (SlidesManager.Instance.SelectedObject != null);
-            _controls.IsActive = flag && selectionExist;
+            _controls.IsActive = isEnabled && selectionExist;
         }
 
         private class BulkActionListener : BasicContainerListener

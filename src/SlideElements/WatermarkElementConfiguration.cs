@@ -271,14 +271,14 @@ namespace TelneMex.SlideElements
             WatermarkOpacitySlider.SetValueWithoutNotify(wmData.Opacity);
         }
 
-        protected virtual void EnableAllWatermarksToggle(bool flag)
+        protected virtual void EnableAllWatermarksToggle(bool isEnabled)
         {
-            AllWatermarksToggle.interactable = flag;
+            AllWatermarksToggle.interactable = isEnabled;
         }
 
-        protected virtual void EnableOpacitySlider(bool flag)
+        protected virtual void EnableOpacitySlider(bool isEnabled)
         {
-            WatermarkOpacitySlider.interactable = flag;
+            WatermarkOpacitySlider.interactable = isEnabled;
         }
     }
 }

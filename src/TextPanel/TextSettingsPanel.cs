@@ -455,14 +455,14 @@ namespace TelneMex.TextPanel
             OnSelectListMarker.Invoke(markerType);
         }
 
-        protected virtual void EnableMarkerListControl(bool flag)
+        protected virtual void EnableMarkerListControl(bool isEnabled)
         {
-            _markerListStyle.interactable = flag;
+            _markerListStyle.interactable = isEnabled;
         }
 
-        protected virtual void EnableNumberListControl(bool flag)
+        protected virtual void EnableNumberListControl(bool isEnabled)
         {
-            _numberListStyle.interactable = flag;
+            _numberListStyle.interactable = isEnabled;
         }
 
         private class TextElementAction : TwoWayAction
