@@ -93,7 +93,7 @@ namespace TelneMex.Presentations
 				float lastSlideStartTime = lastSlideData.StartTime;
 				
 				if (!(value >= PresentationSoundLength - 0.001f)
-					|| !(value >= lastSlideStartTime + 0.5f)
+					|| !(value >= lastSlideStartTime + Constants.MINIMAL_SLIDE_DURATION)
 					|| !(value >= PresentationVideoLength() - 0.001f))
 					return;
 				
@@ -132,8 +132,8 @@ namespace TelneMex.Presentations
 			return Mathf.Max(
 				PresentationSoundLength,
 				PresentationVideoLength(),
-				SlidesManager.Instance.Collection.InstalledData.Last().StartTime + 0.5f,
-				1f
+				SlidesManager.Instance.Collection.InstalledData.Last().StartTime + Constants.MINIMAL_SLIDE_DURATION,
+				Constants.MINIMAL_PRESENTATION_DURATION
 			);
 		}
 		
@@ -228,12 +228,12 @@ namespace TelneMex.Presentations
 			}
 			
 			HashSet<string> usedTextures = FindUsedTextures(_slidesManager);
-			foreach (string textureData in Container.Query<Texture2D>())
+			foreach (string textureId in Container.Query<Texture2D>())
 			{
-				if (usedTextures.Contains(textureData))
+				if (usedTextures.Contains(textureId))
 					continue;
 
-				Container.Remove<Texture2D>(textureData);
+				Container.Remove<Texture2D>(textureId);
 			}
 			
 			var videoManager = UnityEngine.Object.FindObjectOfType<VideoManager>();
@@ -294,7 +294,7 @@ namespace TelneMex.Presentations
 					continue;
 
 				bool Predicate(KeyValuePair<object, Type> pair) => pair.Value == textureType;
-				foreach (KeyValuePair<object, Type> pair in linkedResources.Where((Func<KeyValuePair<object, Type>, bool>) Predicate))
+				foreach (KeyValuePair<object, Type> pair in linkedResources.Where(Predicate))
 				{
 					result.Add(pair.Key as string);
 				}
@@ -320,12 +320,12 @@ namespace TelneMex.Presentations
 			if (_slidesManager != null)
 				_slidesManager.SetPresentation(this);
 
-			string quizDataPath = Path.Combine(PresentationManager.GetPresentationRootPath(Id), _SLIDES);
+			string slidesPath = Path.Combine(PresentationManager.GetPresentationRootPath(Id), _SLIDES);
 			
-			if (!File.Exists(quizDataPath))
+			if (!File.Exists(slidesPath))
 				return;
 
-			string json = File.ReadAllText(quizDataPath);
+			string json = File.ReadAllText(slidesPath);
 			Hashtable root = JsonUtils.FromString(json);
 			
 			if (root != null)
@@ -388,12 +388,12 @@ namespace TelneMex.Presentations
 			if (!root.ContainsKey(_SLIDE_LIST_DATA))
 				return;
 
-			List<object> rootObject = (List<object>)root[_SLIDE_LIST_DATA];
+			List<object> slideList = (List<object>)root[_SLIDE_LIST_DATA];
 			
-			var slideDatas = new SlideData[rootObject.Count];
+			var slideDatas = new SlideData[slideList.Count];
 
 			int slideDataIndex = 0;
-			foreach (object item in rootObject)
+			foreach (object item in slideList)
 			{
 				slideDatas[slideDataIndex] = CreateSlide(item);
 				slideDataIndex++;
@@ -491,10 +491,10 @@ namespace TelneMex.Presentations
 				return;
 			
 			IContainer main = Configuration.MainStorage;
-			foreach (KeyValuePair<object, Type> key in resources)
+			foreach (KeyValuePair<object, Type> resource in resources)
 			{
-				object element = key.Key;
-				Type type = key.Value;
+				object element = resource.Key;
+				Type type = resource.Value;
 
 				if (Container.Contains(element, localCacheOnly: false, type: type))
 					continue;
@@ -539,7 +539,7 @@ namespace TelneMex.Presentations
 		[UsedImplicitly]
 		public class InternalData // model class
 		{
-			public float PresentationLength = 120f;
+			public float PresentationLength = Constants.DEFAULT_PRESENTATION_LENGTH;
 			public float SoundsVolume = 1f;
 			public bool IsKineticModeEnabled;
 			public int VersionOfPresentation = Configuration.VersionNumber;

@@ -160,7 +160,7 @@ namespace TelneMex.TextPanel
                 _fontsSizeDropdown.options.Add(new Dropdown.OptionData(size + "px"));
             }
 
-            _fontsSizeDropdown.value = 17;
+            _fontsSizeDropdown.value = FontManager.INDEX_OF_DEFAULT_FONT_SIZE;
             _fontsSizeDropdown.RefreshShownValue();
         }
 
@@ -455,14 +455,14 @@ namespace TelneMex.TextPanel
             OnSelectListMarker.Invoke(markerType);
         }
 
-        protected virtual void EnableMarkerListControl(bool flag)
+        protected virtual void EnableMarkerListControl(bool isEnabled)
         {
-            _markerListStyle.interactable = flag;
+            _markerListStyle.interactable = isEnabled;
         }
 
-        protected virtual void EnableNumberListControl(bool flag)
+        protected virtual void EnableNumberListControl(bool isEnabled)
         {
-            _numberListStyle.interactable = flag;
+            _numberListStyle.interactable = isEnabled;
         }
 
         private class TextElementAction : TwoWayAction
