@@ -44,9 +44,9 @@ namespace TelneMex.TemplateClub
             _localCache.ClearAll();
         }
 
-        public bool Contains<TKey>(TKey key, bool checkInMain, Type type)
+        public bool Contains<TKey>(TKey key, bool localCacheOnly, Type type)
         {
-            return _localCache.Contains(key, checkInMain, type) || _defaults.Contains(key, checkInMain, type);
+            return _localCache.Contains(key, localCacheOnly, type) || _defaults.Contains(key, localCacheOnly, type);
         }
 
         public void Put<TKey, TValue>(TValue value, TKey key, Type type)
